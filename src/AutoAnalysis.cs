@@ -1,0 +1,422 @@
+/*
+ * Searches the loss curve P_DbData of the trace at info[curOTDR] for the features an event needs:
+ * window spread ratios, the nearest maximum and minimum, the first sample above the end floor, the
+ * steepest step and an upward turn. Samples are used as thousandths when lines are fitted, and
+ * lsa2 also turns its slope into a change per distance from P_DS and P_GI. SvarkaOrReflect decides
+ * from three windows which kind of event a step is, and Count_REFAn turns a step into a rounded
+ * integer figure. SetEND, SetRef and SetSvarka then append the event to the same Info record, with
+ * P_TNKE as the event count.
+ */
+namespace VisaViewer
+{
+    using Microsoft.VisualC;
+    using System;
+    using System.Reflection;
+    using System.Resources;
+    using System.Runtime.InteropServices;
+
+    public class AutoAnalysis
+    {
+        /// <summary>
+        /// Scale constant, used only in lsa2's index-to-distance conversion.
+        /// </summary>
+        private static float _C_ = 299792460f;
+
+        /// <summary>
+        /// Every helper reads and writes only info[curOTDR], so curOTDR must select a valid entry
+        /// before any call.
+        /// </summary>
+        private Info[] info;
+        private byte curOTDR;
+        /// <summary>
+        /// Separate buffer that only findNearestMax searches; P_DbData is not used there.
+        /// </summary>
+        private ushort[] TmpData;
+
+        /// <summary>
+        /// Returns the spread (max minus min) of window [p1, p1+h) as a percentage of the spread of
+        /// the window just before it, [p1-h, p1). For example, spreads of 300 and 100 give 300. p1
+        /// must be at least h.
+        /// </summary>
+        private ushort AnalysPoint3(int p1, int h)
+        {
+            ushort maxCur = this.info[this.curOTDR].P_DbData[p1];
+            ushort minCur = maxCur;
+            ushort maxPrev = this.info[this.curOTDR].P_DbData[p1 - h];
+            ushort minPrev = maxPrev;
+            for (int i = p1; i < (p1 + h); i++)
+            {
+                ushort cur = this.info[this.curOTDR].P_DbData[i];
+                ushort prev = this.info[this.curOTDR].P_DbData[i - h];
+                minCur = Math.Min(minCur, cur);
+                maxCur = Math.Max(maxCur, cur);
+                minPrev = Math.Min(minPrev, prev);
+                maxPrev = Math.Max(maxPrev, prev);
+            }
+            // A flat previous window divides by zero in float arithmetic, giving infinity or NaN.
+            // Both fail the test below, so the result is capped at 65000, which also keeps it
+            // inside ushort.
+            float ratio = (float) (((double) (float) ((maxCur - minCur) * 100.0)) / ((double) (float) (maxPrev - minPrev)));
+            if (ratio < 65000.0)
+            {
+                return (ushort) Math.Round((double) ratio);
+            }
+            return 65000;
+        }
+
+        /// <summary>
+        /// Scans TmpData from t for dt samples, stopping before maxN, and returns the index of the
+        /// first largest value. Ties keep the earlier index, so 5,9,9,7 starting at t returns t+1.
+        /// </summary>
+        private ushort findNearestMax(ushort t, ushort dt, ushort maxN)
+        {
+            ushort end = (ushort) (t + dt);
+            ushort maxVal = this.TmpData[t];
+            ushort result = t;
+            for (ushort i = t; i < ((end >= maxN) ? maxN : end); i++)
+            {
+                ushort newMax = Math.Max(this.TmpData[i], maxVal);
+                if (maxVal != newMax)
+                {
+                    result = i;
+                    maxVal = newMax;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Takes the floor as the minimum of the 90 samples from P_TNDP-10 down to P_TNDP-99, so
+        /// P_TNDP must be at least 99. It then returns the first index from 30 upward that lies
+        /// above that floor, or 0 if none does before P_TNDP.
+        /// </summary>
+        private int FindRazbrIdx()
+        {
+            ushort floor = this.info[this.curOTDR].P_DbData[this.info[this.curOTDR].P_TNDP - 10];
+            for (int i = this.info[this.curOTDR].P_TNDP - 10; i > (this.info[this.curOTDR].P_TNDP - 100); i--)
+            {
+                floor = Math.Min(floor, this.info[this.curOTDR].P_DbData[i]);
+            }
+            int result = 0;
+            for (int i = 30; i < this.info[this.curOTDR].P_TNDP; i++)
+            {
+                if (this.info[this.curOTDR].P_DbData[i] > floor)
+                {
+                    result = i;
+                    break;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Starting kl samples after d and stopping before limit, finds the first sample higher
+        /// than the one at d and returns its index plus kl. With d=100, kl=5 and sample 112 first
+        /// higher, the result is 117. If no sample is higher, it returns d.
+        /// </summary>
+        private ushort FindSpad(ushort d, ushort kl, ushort limit)
+        {
+            ushort result = d;
+            for (ushort i = (ushort) (d + kl); i < limit; i++)
+            {
+                if (this.info[this.curOTDR].P_DbData[i] > this.info[this.curOTDR].P_DbData[d])
+                {
+                    result = (ushort) (i + kl);
+                    break;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Walks back from idx for range steps and returns the first i whose previous sample is
+        /// lower than P_DbData[i], or idx if none is. range must not exceed idx, so that i-1 stays
+        /// in the data.
+        /// </summary>
+        private ushort FindUp(ushort idx, ushort range)
+        {
+            ushort result = idx;
+            for (ushort i = idx; i > (idx - range); i--)
+            {
+                if (this.info[this.curOTDR].P_DbData[i - 1] < this.info[this.curOTDR].P_DbData[i])
+                {
+                    result = i;
+                    break;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Over i in [idx, idx+d), compares P_DbData[i] with the sample P further on and returns
+        /// the i with the largest absolute difference. The first such i wins ties, and idx is
+        /// returned if none beats idx's own difference. idx+d+P-1 must lie inside the data.
+        /// </summary>
+        private ushort FindMaxDelta(ushort idx, ushort d, ushort P)
+        {
+            int maxDelta = Module1.abs(this.info[this.curOTDR].P_DbData[idx] - this.info[this.curOTDR].P_DbData[idx + P]);
+            ushort result = idx;
+            for (int i = idx; i < (idx + d); i++)
+            {
+                int delta = Math.Max(maxDelta, Module1.abs(this.info[this.curOTDR].P_DbData[i] - this.info[this.curOTDR].P_DbData[i + P]));
+                if (delta != maxDelta)
+                {
+                    maxDelta = delta;
+                    result = (ushort) i;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Returns the index of the first smallest sample in [idx, idx+range), or idx when range is
+        /// 0.
+        /// </summary>
+        private ushort FindMin(ushort idx, ushort range)
+        {
+            ushort minVal = this.info[this.curOTDR].P_DbData[idx];
+            ushort result = idx;
+            for (ushort i = idx; i < (idx + range); i++)
+            {
+                ushort newMin = Math.Min(this.info[this.curOTDR].P_DbData[i], minVal);
+                if (newMin != minVal)
+                {
+                    minVal = newMin;
+                    result = i;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Fits a least-squares line to samples [f, f+kl) as thousandths, using slope = (n Σxy − Σx
+        /// Σy)/(n Σxx − (Σx)²). It then sums the squared residuals over [f+1, f+kl], one sample
+        /// later than the fit, so P_DbData[f+kl] must exist.
+        /// </summary>
+        private float for_First_point(ushort f, ushort kl)
+        {
+            double slope = 0.0;
+            double intercept = 0.0;
+            float sumXX = 0f;
+            double sumY = 0.0;
+            double sumXY = 0.0;
+            double sumX = 0.0;
+            float residual = 0f;
+            uint count = kl;
+            for (int x = f; x < (f + kl); x++)
+            {
+                double y = ((double) this.info[this.curOTDR].P_DbData[x]) / 1000.0;
+                sumY = sumY + y;
+                sumX = sumX + x;
+                sumXY = sumXY + (y * x);
+                sumXX = (float) (((double) sumXX) + ((double) (float) (x * x)));
+            }
+            double det = (((double) count) * ((double) sumXX)) - (sumX * sumX);
+            // When det is zero (for example kl of 1), slope and intercept stay 0, so each residual
+            // is just the scaled sample.
+            if (det == 0.0)
+            {
+                det = 0.0001;
+            }
+            else
+            {
+                slope = ((count * sumXY) - (sumX * sumY)) / det;
+                intercept = (sumY - (slope * sumX)) / count;
+            }
+            for (int x = f + 1; x < ((f + kl) + 1); x++)
+            {
+                double diff = ((slope * x) + intercept) - (((double) this.info[this.curOTDR].P_DbData[x]) / 1000.0);
+                residual = (float) (residual + (((double) (float) diff) * ((double) (float) diff)));
+            }
+            // Normalises by kl squared: with kl=10 and a squared-residual sum of 0.5, the result
+            // is 0.005.
+            return (float) (residual / (((double) (float) kl) * ((double) (float) kl)));
+        }
+
+        /// <summary>
+        /// Fits a line over the samples between p1 and p2 in either order, returning false with the
+        /// outputs untouched when there are fewer than 4 points or det is zero. It writes the slope
+        /// A and intercept B, then A_db, which is count times A divided by the distance between p1
+        /// and p2.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        private unsafe bool lsa2(float* A, float* B, float* A_db, int p1, int p2)
+        {
+            float sumXX = 0f;
+            double sumY = 0.0;
+            double sumXY = 0.0;
+            double sumX = 0.0;
+            uint count = (uint) Module1.abs(p1 - p2);
+            if (count < 4u)
+            {
+                return false;
+            }
+            int from = (p1 < p2) ? p1 : p2;
+            int to = (p2 > p1) ? p2 : p1;
+            // The loop stops at the end of the data, but count stays |p1-p2|, so a range past the
+            // end is still averaged over the full count.
+            for (int x = from; x < to; x++)
+            {
+                if (x >= this.info[this.curOTDR].P_DbData.Length)
+                {
+                    break;
+                }
+                double y = ((double) this.info[this.curOTDR].P_DbData[x]) / 1000.0;
+                sumY = sumY + y;
+                sumX = sumX + x;
+                sumXY = sumXY + (y * x);
+                sumXX = (float) (((double) sumXX) + ((double) (float) (x * x)));
+            }
+            double det = (((double) count) * ((double) sumXX)) - (sumX * sumX);
+            if (det == 0.0)
+            {
+                return false;
+            }
+            *(A) = (float) (((count * sumXY) - (sumX * sumY)) / det);
+            *(B) = (float) ((sumY - (*(A) * sumX)) / count);
+            // Both endpoints use the same conversion, and only their absolute difference is used,
+            // so the order of p1 and p2 does not change A_db. For example, count 100, A 0.0002 and
+            // a distance difference of 2 give 0.01.
+            float dist2 = (float) ((((double) (float) this.info[this.curOTDR].P_DS) * ((double) _C_)) * ((float) p2) / (9.99999995904E+11 * ((float) this.info[this.curOTDR].P_GI)));
+            float dist1 = (float) ((((double) (float) this.info[this.curOTDR].P_DS) * ((double) _C_)) * ((float) p1) / (9.99999995904E+11 * ((float) this.info[this.curOTDR].P_GI)));
+            *(A_db) = (float) ((((double) (float) (double) count) * ((double) *(A))) / Module1.abs((float) (((double) dist2) - ((double) dist1))));
+            return true;
+        }
+
+        /// <summary>
+        /// Takes the absolute step between the samples at p2 and p1 in thousandths, times 0.2. For
+        /// samples 10000 and 11500 this is 1.5 × 0.2 = 0.3. It adds a term from P_BC and P_PWU and
+        /// returns 1000 times the sum rounded to three decimals.
+        /// </summary>
+        private int Count_REFAn(int p1, int p2)
+        {
+            ResourceManager manager = null;
+            manager = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            float num2 = Module1.abs((float) (((-((float) this.info[this.curOTDR].P_DbData[p1]) / 1000.0) + (((float) this.info[this.curOTDR].P_DbData[p2]) / 1000.0)) * 0.200000003f));
+            // A zero step makes this zero, so it returns 0 before log10 is called on a
+            // non-positive value.
+            if ((Module1.pow(10f, num2) - 1.0) <= 0.0)
+            {
+                return 0;
+            }
+            float num3 = (float) (10.0 * Module1.log10((float) (Module1.pow(10f, num2) - 1.0)));
+            float num4 = (float) ((-((float) this.info[this.curOTDR].P_BC) / 10.0) + (10.0 * Module1.log10((float) this.info[this.curOTDR].P_PWU)));
+            int num = (int) (1000.0 * Math.Round(((double) num3) + ((double) num4), 3));
+            return num;
+        }
+
+        /// <summary>
+        /// With base = *k + fp, it finds the first minimum and first maximum in [base+l, base+2l).
+        /// "before" is the minimum over [base-4, base+l-4) and "after" is the maximum over
+        /// [base+2l, base+2l+7). It returns 1 only when the minimum comes after the maximum and
+        /// lies below "before", and "after" is also below "before"; otherwise it returns 0. base
+        /// must be at least 4, and base+2l+6 must lie inside the data.
+        /// </summary>
+        private unsafe sbyte SvarkaOrReflect(ushort* k, ushort fp, ushort l)
+        {
+            ushort minIdx = (ushort) (*(k) + fp + l);
+            ushort maxIdx = minIdx;
+            ushort minVal = this.info[this.curOTDR].P_DbData[*(k) + fp + l];
+            ushort maxVal = minVal;
+            ushort before = this.info[this.curOTDR].P_DbData[*(k) + fp - 4];
+            ushort after = this.info[this.curOTDR].P_DbData[*(k) + fp + (l * 2)];
+            for (ushort i = (ushort) (*(k) + fp + l); i < (*(k) + fp + (l * 2)); i++)
+            {
+                ushort newMin = Math.Min(minVal, this.info[this.curOTDR].P_DbData[i]);
+                ushort newMax = Math.Max(maxVal, this.info[this.curOTDR].P_DbData[i]);
+                before = Math.Min(before, this.info[this.curOTDR].P_DbData[i - l - 4]);
+                if (minVal != newMin)
+                {
+                    minVal = newMin;
+                    minIdx = i;
+                }
+                if (maxVal != newMax)
+                {
+                    maxVal = newMax;
+                    maxIdx = i;
+                }
+            }
+            for (ushort i = (ushort) (*(k) + fp + (l * 2)); i < (*(k) + fp + (l * 2) + 7); i++)
+            {
+                after = Math.Max(after, this.info[this.curOTDR].P_DbData[i]);
+            }
+            if ((minIdx > maxIdx) && (this.info[this.curOTDR].P_DbData[minIdx] < before) && (after < before))
+            {
+                return 1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The old P_TNKE value becomes the new event's slot. The count is raised and
+        /// IncrementEventMas is called before any P_ array is written at that slot. m must point to
+        /// at least five markers, which here are scaled by P_DS/10000 like the position.
+        /// </summary>
+        private unsafe void SetEND(ushort t, short aci, short el, ushort* m, int er)
+        {
+            short num = this.info[this.curOTDR].P_TNKE;
+            this.info[this.curOTDR].P_TNKE = (short) (num + 1);
+            this.info[this.curOTDR].IncrementEventMas();
+            // Position is t scaled by P_DS/10000 and rounded by Convert.ToInt32. For example,
+            // t=500 with P_DS=20000 gives 1000.
+            this.info[this.curOTDR].P_EPT[num] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ACI[num] = aci;
+            this.info[this.curOTDR].P_EL[num] = el;
+            this.info[this.curOTDR].P_ER[num] = er;
+            this.info[this.curOTDR].P_LMT[num] = "2P";
+            this.info[this.curOTDR].P_ML1[num] = Convert.ToInt32((float) (Convert.ToSingle(m[0] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ML2[num] = Convert.ToInt32((float) (Convert.ToSingle(m[1] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ML3[num] = Convert.ToInt32((float) (Convert.ToSingle(m[2] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ML4[num] = Convert.ToInt32((float) (Convert.ToSingle(m[3] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ML5[num] = Convert.ToInt32((float) (Convert.ToSingle(m[4] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_EC[num] = "1E9999";
+            this.info[this.curOTDR].P_evCMT[num] = " ";
+        }
+
+        /// <summary>
+        /// Appends an event the same way as SetEND, but stores the five markers unscaled and uses
+        /// different P_LMT and P_EC codes.
+        /// </summary>
+        private unsafe void SetRef(ushort t, short aci, short el, ushort* m, int er)
+        {
+            short num = this.info[this.curOTDR].P_TNKE;
+            this.info[this.curOTDR].P_TNKE = (short) (num + 1);
+            this.info[this.curOTDR].IncrementEventMas();
+            this.info[this.curOTDR].P_EPT[num] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ACI[num] = aci;
+            this.info[this.curOTDR].P_EL[num] = el;
+            this.info[this.curOTDR].P_ER[num] = er;
+            this.info[this.curOTDR].P_LMT[num] = "LS";
+            this.info[this.curOTDR].P_ML1[num] = m[0];
+            this.info[this.curOTDR].P_ML2[num] = m[1];
+            this.info[this.curOTDR].P_ML3[num] = m[2];
+            this.info[this.curOTDR].P_ML4[num] = m[3];
+            this.info[this.curOTDR].P_ML5[num] = m[4];
+            this.info[this.curOTDR].P_EC[num] = "1F9999";
+            this.info[this.curOTDR].P_evCMT[num] = " ";
+        }
+
+        /// <summary>
+        /// Same as SetRef, except that P_ER is always 0 and a different P_EC code is written, so no
+        /// er argument is taken.
+        /// </summary>
+        private unsafe void SetSvarka(ushort t, short aci, short el, ushort* m)
+        {
+            short num = this.info[this.curOTDR].P_TNKE;
+            this.info[this.curOTDR].P_TNKE = (short) (num + 1);
+            this.info[this.curOTDR].IncrementEventMas();
+            this.info[this.curOTDR].P_EPT[num] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ACI[num] = aci;
+            this.info[this.curOTDR].P_EL[num] = el;
+            this.info[this.curOTDR].P_ER[num] = 0;
+            this.info[this.curOTDR].P_LMT[num] = "LS";
+            this.info[this.curOTDR].P_ML1[num] = m[0];
+            this.info[this.curOTDR].P_ML2[num] = m[1];
+            this.info[this.curOTDR].P_ML3[num] = m[2];
+            this.info[this.curOTDR].P_ML4[num] = m[3];
+            this.info[this.curOTDR].P_ML5[num] = m[4];
+            this.info[this.curOTDR].P_EC[num] = "0F9999";
+            this.info[this.curOTDR].P_evCMT[num] = " ";
+        }
+    }
+}
