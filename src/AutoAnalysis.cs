@@ -34,6 +34,94 @@ namespace VisaViewer
         private ushort[] TmpData;
 
         /// <summary>
+        /// Finds the events of the trace info[curOTDR] afresh: the splices and the reflections along the fibre
+        /// and its end. The trace's own thresholds decide what is an event: P_LT (loss), P_RT (reflectance)
+        /// and P_ET (end), in thousandths of a dB.
+        /// </summary>
+        public unsafe void Analysis(Info[] info, byte curOTDR)
+        {
+            this.info = info;
+            this.curOTDR = curOTDR;
+            Info inf = info[curOTDR];
+            ushort[] x = inf.P_DbData;
+            int n = Math.Min(x.Length, ushort.MaxValue);
+            this.TmpData = (ushort[])x.Clone();
+            inf.SetEventsMas();
+            inf.P_TNKE = 0;
+            if (n < 100) return;
+
+            float a1, b1, d1, a2, b2, d2;
+            ushort* m = stackalloc ushort[5];
+            int L = Math.Max(3, Math.Min(n / 20, (int)(inf.P_PWU * 100000L / inf.P_DS)));  // the pulse in samples
+            int W = Math.Max(3 * L, 30);                                                   // the fitting window
+            int end = this.FindRazbrIdx();                                                 // where the noise begins
+            if (end == 0) end = n - 1;
+            int k = this.FindSpad(0, (ushort)L, (ushort)end) + W;                          // past the launch
+
+            // a step or a peak within each pulse along the fibre, measured between the lines fitted on each side
+            while (k + 2 * L + W + 2 < end)
+            {
+                ushort i = this.FindMaxDelta((ushort)k, (ushort)L, (ushort)L);
+                int lf = i - W, lt = i - 1, rf = i + 2 * L + 2, rt = rf + W;
+                if ((Module1.abs(x[i] - x[i + L]) * 2 < inf.P_LT && this.AnalysPoint3(i, L) < 300) ||
+                    !this.lsa2(&a1, &b1, &d1, lf, lt) || !this.lsa2(&a2, &b2, &d2, rf, rt))
+                {
+                    k += L;
+                    continue;
+                }
+                double loss = (a2 * i + b2) - (a1 * i + b1);
+                ushort top = this.FindMin((ushort)(i - L), (ushort)(3 * L));
+                double height = (a1 * top + b1) - x[top] / 1000.0;
+                int er = height > 0 ? this.Count_REFAn(lt - 1, top) : 0;
+                bool reflective = er != 0 && er >= -inf.P_RT;
+                if (!reflective && Math.Abs(loss) * 1000 < inf.P_LT)
+                {
+                    k += L;
+                    continue;
+                }
+
+                // the place: where the peak reaches half its height, or the step half its loss (half a pulse on)
+                int e = i - L;
+                if (reflective)
+                    while (e < top && (a1 * e + b1) - x[e] / 1000.0 < height / 2) e++;
+                else
+                {
+                    while (e < i + 2 * L && (x[e] / 1000.0 - (a1 * e + b1)) * Math.Sign(loss) < Math.Abs(loss) / 2) e++;
+                    e = Math.Max(lt, e - L / 2);
+                }
+                m[0] = (ushort)lf; m[1] = (ushort)lt; m[2] = (ushort)e; m[3] = (ushort)rf; m[4] = (ushort)rt;
+                if (reflective)
+                    this.SetRef((ushort)e, (short)Math.Round(d1 * 1000), (short)Math.Round(loss * 1000), m, er);
+                else
+                    this.SetSvarka((ushort)e, (short)Math.Round(d1 * 1000), (short)Math.Round(loss * 1000), m);
+                k = e + L + 2 + W;
+            }
+
+            // the end: the trace falls from the line of the last stretch into the noise by P_ET at least,
+            // or ends in a reflection
+            int ef = Math.Max(k - W, end - 2 * L - W - 1), et = end - 2 * L - 1;
+            if (end < n - 1 && this.lsa2(&a1, &b1, &d1, ef, et))
+            {
+                ushort top = this.FindMin((ushort)(et + 1), (ushort)(end - et - 1));
+                double height = (a1 * top + b1) - x[top] / 1000.0;
+                int er = height > 0 ? this.Count_REFAn(et - 1, top) : 0;
+                double fall = 0;
+                for (int j = end; j < Math.Min(n, end + W); j++) fall += x[j] / 1000.0 - (a1 * j + b1);
+                fall /= Math.Min(n, end + W) - end;
+                if ((er != 0 && er >= -inf.P_RT) || fall * 1000 >= inf.P_ET)
+                {
+                    int e = et + 1;
+                    if (er != 0 && er >= -inf.P_RT)
+                        while (e < top && (a1 * e + b1) - x[e] / 1000.0 < height / 2) e++;
+                    else
+                        while (e < end && x[e] / 1000.0 - (a1 * e + b1) < inf.P_ET / 2000.0) e++;
+                    m[0] = (ushort)ef; m[1] = (ushort)et; m[2] = (ushort)e; m[3] = (ushort)end; m[4] = (ushort)Math.Min(n - 1, end + W);
+                    this.SetEND((ushort)e, (short)Math.Round(d1 * 1000), 0, m, er);
+                }
+            }
+        }
+
+        /// <summary>
         /// Returns the spread (max minus min) of window [p1, p1+h) as a percentage of the spread of
         /// the window just before it, [p1-h, p1). For example, spreads of 300 and 100 give 300. p1
         /// must be at least h.

@@ -599,6 +599,7 @@ namespace VisaViewer
             tabExit[idx] = new TabPage();
             splitContainerInfo[idx] = new SplitContainer();
             listViewInfo[idx] = new ListView();
+            listViewInfo[idx].ColumnClick += new ColumnClickEventHandler(listViewInfo_ColumnClick);
             columnHeader1[idx] = new ColumnHeader();
             columnHeader2[idx] = new ColumnHeader();
             radioButtonReper[idx] = new RadioButton();
@@ -1548,7 +1549,7 @@ namespace VisaViewer
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.Resources.ComponentResourceManager resources = new System.Resources.ComponentResourceManager(typeof(ChildWindow));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ChildWindow));
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.splitContainer2 = new System.Windows.Forms.SplitContainer();
             this.Table1 = new System.Windows.Forms.DataGridView();
@@ -2665,11 +2666,284 @@ namespace VisaViewer
         {
             RedrawGraph(true);
         }
+
+        //\DESRIPTION      Recount the screen columns of every trace, draw them into the buffer and show them
+        //\PARAMS          resize - TRUE if the size of the Graph has changed (the buffer is made anew)
+        public void RedrawGraph(bool resize)
+        {
+            int w = GraphP.Width - 30, h = GraphP.Height - N_ADDFORYMAX - N_ADDFORY;
+            if (w <= 0 || h <= 0) return;
+
+            if (resize)
+            {
+                buff.Dispose();
+                context.MaximumBuffer = new Size(GraphP.Width + 1, GraphP.Height + 1);
+                buff = context.Allocate(GraphP.CreateGraphics(), new Rectangle(0, 0, GraphP.Width, GraphP.Height));
+            }
+
+            Info cur = info[curOTDR];
+            if (cur != null && cur.P_DbData != null)
+            {
+                // the other traces on the scales of the current one, the current one last:
+                // the decimation it leaves behind is the one that the cursors are read with
+                for (int k = 0; k != N_OTDRMAX + 1; k++)
+                    if (k != curOTDR && info[k] != null && info[k].P_DbData != null && (k != N_OTDRMAX || wasMeasured))
+                        info[k].SetXYData(h, DbMin[curOTDR], DbMax[curOTDR], w, kosX, firstX,
+                                          (float)info[k].P_DbData.Length * info[k].P_DS / ((float)cur.P_DbData.Length * cur.P_DS),
+                                          kosY, firstY);
+                cur.SetXYData(h, DbMin[curOTDR], DbMax[curOTDR], w, kosX, firstX, kosY, firstY);
+            }
+
+            DrawToBuffer();
+            GraphP.Refresh();
+            if (cur != null && cur.P_DbData != null) SetChW();
+        }
+
+        //\DESRIPTION      Step of an axis: the smallest of 1, 2, 5 times a power of ten not below min
+        private static double AxisStep(double min)
+        {
+            double p = Math.Pow(10, Math.Floor(Math.Log10(min)));
+            foreach (double m in new double[] { 1, 2, 5 })
+                if (m * p >= min) return m * p;
+            return 10 * p;
+        }
+
+        //\DESRIPTION      Draw the dB axis with its labels, and the grid lines while the grid is on
+        private void DrawYAxis(Graphics g)
+        {
+            int h = GraphP.Height - N_ADDFORYMAX - N_ADDFORY;
+            if (info[curOTDR] == null || h <= 0 || DbMax[curOTDR] <= DbMin[curOTDR]) return;
+
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            float range = DbMax[curOTDR] - DbMin[curOTDR];
+            double step = AxisStep(25 * range / (h * kosY));
+            Pen axis = new Pen(Color.Black), grid = new Pen(Color.LightGray);
+            Font font = new Font("Arial", 7);
+            SolidBrush brush = new SolidBrush(Color.Black);
+
+            g.DrawLine(axis, 30, 20, 30, 20 + h);
+            g.DrawString(str.GetString("rdecibel"), font, brush, 2, 2);
+            for (long i = (long)Math.Ceiling(firstY * range / (h * kosY) / step); ; i++)
+            {
+                int y = 20 + (int)((h * i * step / range + 0.5) * kosY) - firstY;
+                if (y > 20 + h) break;
+                if (y < 20) continue;
+                g.DrawLine(axis, 26, y, 30, y);
+                if (GetSetGrid) g.DrawLine(grid, 31, y, GraphP.Width, y);
+                g.DrawString(Convert.ToString(Math.Round(i * step, 3)), font, brush, 0, y - 6);
+            }
+
+            axis.Dispose(); grid.Dispose(); font.Dispose(); brush.Dispose();
+        }
+
+        //\DESRIPTION      Draw the distance axis in km or m with its labels, and the grid lines while the grid is on
+        private void DrawXAxis(Graphics g)
+        {
+            int y = GraphP.Height - N_ADDFORY;
+            if (info[curOTDR] == null || y <= 20) return;
+            double mPerPx = (double)(GetLPostion(31) - GetLPostion(30));
+            if (mPerPx <= 0) return;
+
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            bool km = (double)GetLPostion(GraphP.Width + firstX) >= 1000;
+            double step = AxisStep(60 * mPerPx);
+            Pen axis = new Pen(Color.Black), grid = new Pen(Color.LightGray);
+            Font font = new Font("Arial", 7);
+            SolidBrush brush = new SolidBrush(Color.Black);
+
+            g.DrawLine(axis, 30, y, GraphP.Width, y);
+            g.DrawString(str.GetString(km ? "rkilometers" : "rmeters"), font, brush, 2, GraphP.Height - 12);
+            for (long i = (long)Math.Ceiling(firstX * mPerPx / step); ; i++)
+            {
+                int x = (int)(i * step / mPerPx + 0.5) + 30 - firstX;
+                if (x >= GraphP.Width) break;
+                g.DrawLine(axis, x, y, x, y + 3);
+                if (GetSetGrid && x > 30) g.DrawLine(grid, x, 20, x, y - 1);
+                g.DrawString(Convert.ToString(Math.Round(km ? i * step / 1000 : i * step, 3)), font, brush, x - 6, GraphP.Height - 12);
+            }
+
+            axis.Dispose(); grid.Dispose(); font.Dispose(); brush.Dispose();
+        }
+
+        //\DESRIPTION      Draw the map of the trace i: the whole trace and the rectangle of the part in view
+        private unsafe void DrawMap(Graphics g, byte i)
+        {
+            if (info[i] == null || info[i].P_DbData == null || MapPanel[i].Width <= 0) return;
+            if (i != N_OTDRMAX)
+                info[i].SetMapData(MapPanel[i].Height, DbMin[i], DbMax[i], MapPanel[i].Width);
+
+            Pen pen = new Pen(info[i].P_GraphColor), rectPen = new Pen(Color.Red);
+            for (int x = 0; x < info[i].MapData.Length; x++)
+                g.DrawLine(pen, x, info[i].MapData[x].X, x, info[i].MapData[x].Y);
+
+            int x0, y0, w, h;
+            DetermineMapRectSize(i, &x0, &y0, &w, &h);
+            g.DrawRectangle(rectPen, x0, y0, w, h);
+            pen.Dispose(); rectPen.Dispose();
+        }
+
+        //\DESRIPTION      Move the zoomed view to the place pressed on the map
+        private unsafe void MapPanel_MouseDown(object sender, MouseEventArgs e)
+        {
+            byte i = FindObjectIndex(sender, MapPanel);
+            int x0, y0, w, h;
+
+            DetermineMapRectSize(i, &x0, &y0, &w, &h);
+            CountFirstXY(i, x0, y0, w, h, e.X, e.Y);
+            mapDown = true;
+            RedrawGraph(false);
+            RedrawMaps();
+        }
+
+        //\DESRIPTION      Drag the zoomed view while the mouse is pressed on the map
+        private void MapPanel_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (mapDown) MapPanel_MouseDown(sender, e);
+        }
         #endregion
 
         #region #Cursors
 
         #region ~Change cursor
+
+        //\DESRIPTION           Screen column eX kept inside the trace: not left of column 30, not past the last sample
+        private int CursorInTrace(int eX)
+        {
+            int last = (int)((info[curOTDR].P_DbData.Length - 1) * info[curOTDR].GetSetDec) + 30 - firstX;
+            if (eX > last) eX = last;
+            if (eX < 30) eX = 30;
+            return eX;
+        }
+
+        //\DESRIPTION           To Change cursor A to some concret point and count the result of the mode
+        //\PARAMS               eX - coordinate X in pixcel of the point
+        private void ChangeCursorA(int eX)
+        {
+            GetSetCursorA = CursorInTrace(eX);
+            SetChW();
+            CountRegim();
+        }
+
+        //\DESRIPTION           To Change cursor B to some concret point and count the result of the mode
+        //\PARAMS               eX - coordinate X in pixcel of the point
+        private void ChangeCursorB(int eX)
+        {
+            GetSetCursorB = CursorInTrace(eX);
+            SetChW();
+            CountRegim();
+        }
+
+        //\DESRIPTION           Count what the mode shows for cursors A and B: 2P loss, REF, ORL or LSA attenuation
+        private unsafe void CountRegim()
+        {
+            float a, b, adb;
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+
+            switch (regim)
+            {
+                case 0:
+                    toolStripStatusLabel3.Text = Math.Round(curBdb - curAdb, 3) + " " + str.GetString("rdecibel");
+                    break;
+                case 2:
+                    Count_REF();
+                    break;
+                case 3:
+                    ORL();
+                    break;
+                case 4:
+                    drawLSAline = lsa1(&a, &b, &adb, GetSetCursorA, GetSetCursorB);
+                    if (drawLSAline)
+                    {
+                        a1 = a; b1 = b;
+                        toolStripStatusLabel3.Text = Math.Round(adb, 3) + " " + str.GetString("rdbdivkm");
+                    }
+                    else toolStripStatusLabel3.Text = "---";
+                    break;
+            }
+        }
+
+        //\DESRIPTION           Set the mode: 0 - 2P, 1 - 5P, 2 - REF, 3 - ORL, 4 - LSA
+        //\PARAMS               r - mode, pRedraw - TRUE to redraw the Graph
+        public void SetRegim(byte r, bool pRedraw)
+        {
+            string[] names = { "2P", "5P", "REF", "ORL", "LSA" };
+
+            regim = r;
+            LRegim.Text = names[r];
+            drawLSAline = false;
+            if (info[curOTDR] == null) return;
+
+            if (r == 1)
+            {
+                // the main cursor where the current cursor is, LL and LR to its left, RL and RR to its right
+                int last = CursorInTrace(int.MaxValue);
+                int d = Math.Min(Math.Max(8, (GraphP.Width - 30) / 20), (last - 30) / 4);
+                int m = CursorInTrace(CurrentCursor ? GetSetCursorA : GetSetCursorB);
+                m = Math.Max(30 + 2 * d, Math.Min(last - 2 * d, m));
+                GetSetCursorM = m;
+                GetSetCursorLL = m - 2 * d;
+                GetSetCursorLR = m - d / 2;
+                GetSetCursorRL = m + d / 2;
+                GetSetCursorRR = m + 2 * d;
+                Current5Cursor = 0;
+
+                if (addMode)
+                {   // the new event, non-reflective at first, at the main cursor
+                    addEventIndex = info[curOTDR].P_TNKE;
+                    info[curOTDR].P_TNKE = (short)(addEventIndex + 1);
+                    info[curOTDR].IncrementEventMas();
+                    info[curOTDR].P_EC[addEventIndex] = "0F9999";
+                    info[curOTDR].P_LMT[addEventIndex] = "LS";
+                    info[curOTDR].P_evCMT[addEventIndex] = " ";
+                }
+                ChangeMainCursor(m);
+            }
+            else
+            {
+                ResetCursors();
+                cursorsNeedSet = false;
+            }
+
+            if (pRedraw) RedrawGraph(false);
+        }
+
+        //\DESRIPTION           Count the lines of 5P: lsa1 over LL-LR gives a1, b1; lsa1 over RL-RR gives a2, b2
+        private unsafe void Count_5P()
+        {
+            float a, b, adb;
+
+            if (lsa1(&a, &b, &adb, GetSetCursorLL, GetSetCursorLR)) { a1 = a; b1 = b; }
+            if (lsa1(&a, &b, &adb, GetSetCursorRL, GetSetCursorRR)) { a2 = a; b2 = b; }
+        }
+
+        //\DESRIPTION           Store the event at the 5P cursors: place, loss, attenuation, markers and reflectance
+        //\PARAMS               i - index of the event, loss - the 5P loss in dB
+        private unsafe void SetEvent(int i, float loss)
+        {
+            float a, b, adb;
+            Info inf = info[curOTDR];
+            double k = inf.P_DS / 10000.0;
+            Func<int, int> place = c => Convert.ToInt32((int)((float)(c - 30 + firstX) / inf.GetSetDec) * k);
+
+            inf.P_EPT[i] = place(GetSetCursorM);
+            inf.P_EL[i] = (short)Math.Round(loss * 1000);
+            if (lsa1(&a, &b, &adb, GetSetCursorLL, GetSetCursorLR))
+                inf.P_ACI[i] = (short)Math.Round(adb * 1000);
+            inf.P_ML1[i] = place(GetSetCursorLL);
+            inf.P_ML2[i] = place(GetSetCursorLR);
+            inf.P_ML3[i] = place(GetSetCursorM);
+            inf.P_ML4[i] = place(GetSetCursorRL);
+            inf.P_ML5[i] = place(GetSetCursorRR);
+            CountEventReflectance(i);
+        }
+
+        //\DESRIPTION           OK of add event mode: return to the mode before
+        private void bOK_Click(object sender, EventArgs e)
+        {
+            SetEventControlsVisibility(true);
+            FillEventTable();
+            RedrawGraph(false);
+        }
 
         //\DESRIPTION           To Change main cursor in 5P regim to some concret point
         //\PARAMS               eX - coordinate X in pixcel of point which should be current value of main cursor
@@ -3849,6 +4123,66 @@ namespace VisaViewer
             RedrawGraph(false);
 
             if (aa as IDisposable != null)(aa as IDisposable).Dispose();
+        }
+
+        //\DESRIPTION           Open the parameters window of the trace i filled from its Info; on OK the trace keeps the edits
+        private void OpenParamsWindow(int i)
+        {
+            Info inf = info[i];
+
+            CloseParamsWindow();
+            pWnd = new Params();
+            pWnd.SetDateTime(Data[i].SubItems[1].Text);
+            pWnd.SetTBCable(inf.P_CID);
+            pWnd.SetTBVolokno(inf.P_FID);
+            pWnd.SetTBBeginLine(inf.P_OL);
+            pWnd.SetTBEndLine(inf.P_TL);
+            pWnd.SetTBOperator(inf.P_OP);
+            pWnd.SetTBComment(inf.P_CMT);
+            pWnd.SetCBVoloknoType(Array.IndexOf(new short[] { 651, 652, 653, 655 }, inf.P_FT));
+            pWnd.SetCBIf(Array.IndexOf(new string[] { "BC", "RC", "OT" }, inf.P_CDF));
+            pWnd.SetCBOtdrType(Array.IndexOf(new string[] { "ST", "RT", "DT", "RF" }, inf.P_TT));
+            if (inf.P_InfoMeasure && Otdr.Current != null)
+            {   // the settings of the next measurement
+                pWnd.SetWaveLengthItems(Otdr.Current.WaveLengthItems());
+                pWnd.SetWL((byte)inf.P_NWL);
+                pWnd.SetRI(inf.P_RaI);
+                pWnd.SetPI(inf.P_PuI);
+                pWnd.SetAT(inf.P_TAI);
+            }
+            else
+            {
+                pWnd.SetWaveLengthText(WaveLength[i].SubItems[1].Text);
+                pWnd.SetRangeText(Range[i].SubItems[1].Text);
+                pWnd.SetPulseText(Pulse[i].SubItems[1].Text);
+            }
+            pWnd.SetGI(Convert.ToString(inf.P_GI / 100000m));
+            pWnd.GetSetLT = Convert.ToString(inf.P_LT / 1000m);
+            pWnd.GetSetRT = Convert.ToString(inf.P_RT / 1000m);
+            pWnd.GetSetET = Convert.ToString(inf.P_ET / 1000m);
+            pWnd.GetSetBC = Convert.ToString(inf.P_BC / 10m);
+            pWnd.SetProducer(inf.P_SN);
+            pWnd.SetMainModule(inf.P_MFID);
+            pWnd.SetSerialNumberMainModule(inf.P_OTDR);
+            pWnd.SetModule(inf.P_OMID);
+            pWnd.SetSerialNumberModule(inf.P_OMSN);
+
+            pWnd.FormClosing += inf.Params_FormClosing;
+            pWnd.FormClosing += delegate (object sender, FormClosingEventArgs e)
+            {
+                Params p = (Params)sender;
+                int j = Array.IndexOf(info, inf);
+                if (p.GetButtonPressed() == 1 && j >= 0)
+                {   // the window's own list shows what changed
+                    WaveLength[j].SubItems[1].Text = p.GetWave();
+                    Range[j].SubItems[1].Text = p.GetRange();
+                    Pulse[j].SubItems[1].Text = p.GetPulse();
+                    if (p.GetAverageT() != "") TAverage[j].SubItems[1].Text = p.GetAverageT();
+                    n[j].SubItems[1].Text = p.GetGI();
+                }
+                if (pWnd == p) pWnd = null;
+            };
+            pWnd.Show(this);
         }
         public void CloseParamsWindow()
         {

@@ -682,7 +682,7 @@ namespace VisaViewer
             OpenParamsWindow();
         }
 
-        private void Params_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+        public void Params_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             Params p = null;
             p =(Params)sender;
@@ -778,6 +778,13 @@ namespace VisaViewer
                 if (p.GetCBOtdrType() == 2)
                 {
                     TT = "DT";
+                }
+                if (InfoMeasure)
+                {
+                    NWL = p.GetWaveIndex();
+                    rangeIndex = p.GetRangeIndex();
+                    pulseIndex = (byte)p.GetI();
+                    tAverageIndex = p.GetAvTIndex();
                 }
                 Debug.WriteLine("Окно закрыто: YES");
             }
@@ -2037,6 +2044,52 @@ namespace VisaViewer
                 Array.Resize(ref ML5, ML5.Length + 1);
                 Array.Resize(ref evCMT, evCMT.Length + 1);
         }
+        //
+        // dB of the sample under the column col of the whole scaled graph
+        //
+        public float GetdBInArray(int col)
+        {
+            int i = (int)Math.Round(col / Dec);
+            if (i >= DbData.Length) i = DbData.Length - 1;
+            if (i < 0) i = 0;
+            return DbData[i] / 1000f;
+        }
+
+        //
+        // Smooth the samples in place (DefData keeps the original): each sample becomes the mean of a window
+        // that widens with the local noise and stops short of a step or a peak, so events keep their places
+        //
+        public void Adaptive_filtration()
+        {
+            int n = DbData.Length;
+            ushort[] src = (ushort[])DbData.Clone();
+            long[] sum = new long[n + 1];
+            for (int i = 0; i < n; i++) sum[i + 1] = sum[i] + src[i];
+            Func<int, int, double> mean = (from, to) => (double)(sum[to] - sum[from]) / (to - from);
+
+            int[] d = new int[33];
+            for (int i = 0; i < n; i++)
+            {
+                // local noise from the median step between neighbours within 16 samples
+                int from = Math.Max(0, i - 16), to = Math.Min(n - 1, i + 16), m = 0;
+                for (int j = from; j < to; j++) d[m++] = Math.Abs(src[j + 1] - src[j]);
+                if (m == 0) continue;
+                Array.Sort(d, 0, m);
+                double sigma = Math.Max(1.0, 1.05 * d[m / 2]);
+
+                int w = 0, wMax = (int)Math.Min(32, sigma / 5);
+                while (w < wMax && i - w - 1 >= 0 && i + w + 1 < n)
+                {
+                    int nw = w + 1;
+                    double left = mean(i - nw, i), right = mean(i + 1, i + nw + 1);
+                    if (Math.Abs(left - right) > 4 * sigma * Math.Sqrt(2.0 / nw) ||
+                        Math.Abs(src[i] - (left + right) / 2) > 4 * sigma) break;
+                    w = nw;
+                }
+                DbData[i] = (ushort)Math.Round(mean(i - w, i + w + 1));
+            }
+        }
+
         public void CancelFilter()
         {
         	Array.Copy(DefData, DbData, DefData.Length);

@@ -81,6 +81,43 @@ namespace VisaViewer
         private Button BEscape;
 
         private System.ComponentModel.Container components = null;
+
+        public Params()
+        {
+            InitializeComponent();
+            // the measurement's settings: a range for each sampling frequency of the device
+            RANGE = new string[] { "1 км", "2 км", "4 км", "5 км", "10 км", "20 км", "40 км", "80 км", "160 км" };
+            PULSE_WIDTH = new string[] { "10 нс", "30 нс", "100 нс", "300 нс", "1 мкс", "3 мкс", "10 мкс", "20 мкс" };
+            T_AVERAGE = new string[] { "15 c", "30 c", "60 c", "180 c" };
+            WAVE_LENGTH = new string[] { "1310 нм", "1550 нм", "1625 нм" };
+            CBRange.Items.AddRange(RANGE);
+            CBAverageT.Items.AddRange(T_AVERAGE);
+            SetRI(0);
+            SetAT(0);
+        }
+
+        // the pulses that the chosen range allows: the longer the range, the longer the pulses
+        void CBRange_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            if (CBRange.Items.Count != RANGE.Length) return;
+            int p = CBPulse.SelectedIndex;
+            object[] pulses = new object[Math.Min(PULSE_WIDTH.Length, CBRange.SelectedIndex + 3)];
+            Array.Copy(PULSE_WIDTH, pulses, pulses.Length);
+            CBPulse.Items.Clear();
+            SetPulseItems(pulses);
+            CBPulse.SelectedIndex = Math.Max(0, Math.Min(p, pulses.Length - 1));
+        }
+
+        public void SetRI(byte t)
+        {
+            CBRange.SelectedIndex = t;
+            CBRange_SelectionChangeCommitted(CBRange, EventArgs.Empty);
+        }
+
+        public void SetPI(byte t)
+        {
+            CBPulse.SelectedIndex = Math.Min(t, CBPulse.Items.Count - 1);
+        }
       
         void InitializeComponent()
         {
@@ -709,6 +746,7 @@ namespace VisaViewer
         void BOk_Click(object sender, EventArgs e)
         {
             ButtonPressed = 1;
+            index = CBPulse.SelectedIndex;
             Close();           
         }
 

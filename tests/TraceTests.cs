@@ -1,0 +1,259 @@
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace VisaViewer.Tests
+{
+    public class TraceTests
+    {
+        static ChildWindow Active(MainForm main)
+        {
+            return (ChildWindow)main.ActiveMdiChild;
+        }
+
+        // the screen column of a sample of the current trace
+        static int Column(ChildWindow cw, int sample)
+        {
+            return (int)Math.Round(sample * cw.GetCurOTDRDec()) + 30;
+        }
+
+        // the number a status label shows lies between lo and hi
+        static void Near(ToolStripItem label, double lo, double hi)
+        {
+            double v = double.Parse(label.Text.Split(' ')[0], CultureInfo.CurrentCulture);
+            Assert.True(v >= lo && v <= hi, label.Text + " not in " + lo + ".." + hi);
+        }
+
+        [Fact]
+        public void J1_OpenShowsTheCurveAndTheParameters()
+        {
+            Ui.Run(() =>
+            {
+                MainForm main = Ui.Start(Sor.Line().Write("line.sor"));
+                ChildWindow cw = Active(main);
+                Info inf = (Info)cw.GetInfo(0);
+                Assert.Equal("line.sor", cw.Text);
+                Assert.Equal(3, inf.P_TNKE);
+                ListView list = Ui.Find<ListView>(cw, "listViewInfo0");
+                Assert.Equal("1550 нм", list.Items[7].SubItems[1].Text);
+                Assert.Equal("100 нс", list.Items[8].SubItems[1].Text);
+                Assert.Equal("12253.1 м", list.Items[9].SubItems[1].Text);
+                Assert.Equal("1.468", list.Items[12].SubItems[1].Text);
+                // the whole trace across the graph: the first column at 15 dB, the last before the end at 19.25 dB
+                GraphPanel g = (GraphPanel)cw.GetGraphPanel();
+                int h = g.Height - 50;
+                float max = ((float[])Ui.Field(cw, "DbMax"))[0];
+                Assert.Equal(g.Width - 30, inf.XYData.Length);
+                Assert.InRange(inf.XYData[0].X, 20 + h * 15.0 / max - 2, 20 + h * 15.0 / max + 2);
+                int end = Column(cw, 2490) - 30;
+                Assert.InRange(inf.XYData[end].X, 20 + h * 19.25 / max - 2, 20 + h * 19.25 / max + 2);
+            });
+        }
+
+        [Fact]
+        public void J1_AFileThatIsNoTraceIsRefusedAndATenthTraceOpensANewWindow()
+        {
+            Ui.Run(() =>
+            {
+                MainForm main = Ui.Start();
+                string said = null;
+                main.Say = t => said = t;
+                string bad = Sor.Line().Write("bad.sor");
+                File.WriteAllBytes(bad, new byte[] { 77, 97, 112, 0, 200, 0, 1, 2 });
+                main.OpenFile(bad);
+                Assert.NotNull(said);
+                Assert.Empty(main.MdiChildren);
+
+                string f = Sor.Line().Write("t.sor");
+                for (int i = 0; i < 10; i++) main.OpenFile(f);
+                Assert.Equal(2, main.MdiChildren.Length);
+                Assert.NotNull(((ChildWindow)main.MdiChildren[0]).GetInfo(8));
+                Assert.Equal(0, Active(main).GetCurOTDR());
+            });
+        }
+
+        [Fact]
+        public void J2_ReperVisibilityAndCloseOfSeveralTraces()
+        {
+            Ui.Run(() =>
+            {
+                Sor shortOne = Sor.Line();
+                shortOne.Events.RemoveRange(1, 2);
+                shortOne.Data = Sor.Fibre(1500, 0.35 * Sor.MetresPerSample / 1000, 0.01, 0);
+                MainForm main = Ui.Start(Sor.Line().Write("a.sor"), shortOne.Write("b.sor"));
+                ChildWindow cw = Active(main);
+                Assert.Equal(1, cw.GetCurOTDR());
+                ((RadioButton)cw.GetReperButton(0)).PerformClick();
+                Assert.Equal(0, cw.GetCurOTDR());
+                Assert.False(((RadioButton)cw.GetReperButton(1)).Checked);
+                // the second trace, half as long, drawn on the distance scale of the first
+                Info a = (Info)cw.GetInfo(0), b = (Info)cw.GetInfo(1);
+                int c = Column(cw, 600) - 30;
+                Assert.InRange(b.XYData[c].X, a.XYData[c].X - 2, a.XYData[c].X + 2);
+                Assert.True(b.XYData[Column(cw, 1400) - 30].X > 0 && b.XYData[Column(cw, 1600) - 30].X == 0);
+
+                CheckBox visible = cw.checkBoxVisible[1];
+                Ui.Raise(visible, "Click", EventArgs.Empty);
+                Assert.False(visible.Checked);
+                Assert.False(b.P_Show);
+
+                ((TabControl)cw.GetExitPage(0)).SelectedIndex = 2;
+                Assert.Null(cw.GetInfo(0));
+                Assert.Equal(1, cw.GetCurOTDR());
+                ((TabControl)cw.GetExitPage(1)).SelectedIndex = 2;
+                Assert.Empty(main.MdiChildren);
+            });
+        }
+
+        [Fact]
+        public void J3_TheMapShowsTheViewAndMovesIt()
+        {
+            Ui.Run(() =>
+            {
+                MainForm main = Ui.Start(Sor.Line().Write("line.sor"));
+                ChildWindow cw = Active(main);
+                TabControl tabs = (TabControl)cw.GetExitPage(0);
+                tabs.SelectedIndex = 1;
+                Control map = tabs.TabPages[1].Controls[0];
+                Application.DoEvents();
+                Bitmap shot = new Bitmap(map.Width, map.Height);
+                map.DrawToBitmap(shot, new Rectangle(Point.Empty, map.Size));
+                Assert.Equal(map.Width, ((Info)cw.GetInfo(0)).MapData.Length);
+
+                main.Item("mzoomin").PerformClick();
+                main.Item("mzoomin").PerformClick();
+                ScrollBar scroll = Ui.Find<HScrollBar>(cw, "hScrollBar1");
+                Ui.Raise(map, "MouseDown", Ui.Mouse(map.Width * 3 / 4, 5));
+                int first = scroll.Value;
+                Assert.InRange(first, scroll.Maximum / 2, scroll.Maximum);
+                Ui.Raise(map, "MouseMove", Ui.Mouse(map.Width / 2, 5));
+                Assert.True(scroll.Value < first);
+                Ui.Raise(map, "MouseUp", Ui.Mouse(map.Width / 2, 5));
+                Ui.Raise(map, "MouseMove", Ui.Mouse(map.Width - 1, 5));
+                Assert.True(scroll.Value < first);
+            });
+        }
+
+        [Fact]
+        public void J4_CursorsFollowTheMouseAndTheKeys()
+        {
+            Ui.Run(() =>
+            {
+                MainForm main = Ui.Start(Sor.Line().Write("line.sor"));
+                ChildWindow cw = Active(main);
+                Control g = (Control)cw.GetGraphPanel();
+                Ui.Status(cw, "B").PerformClick();
+                Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, 1000), 50));
+                Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, 1000), 50));
+                Assert.Equal(Column(cw, 1000), cw.GetSetCursorB);
+                // 1000 samples of 4.085 m, 15 + 1.43 + 0.5 dB
+                Assert.StartsWith("4.1 km; 16.9", Ui.Status(cw, "LCursorB").Text.Replace(',', '.'));
+
+                Ui.Status(cw, "B").PerformClick();
+                Ui.Status(cw, "A").PerformClick();
+                Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, 400), 50));
+                Ui.Raise(g, "MouseMove", Ui.Mouse(Column(cw, 500), 50));
+                Assert.Equal(Column(cw, 500), cw.GetSetCursorA);
+                Assert.Equal(Column(cw, 1000), cw.GetSetCursorB);
+                Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, 500), 50));
+                Ui.Raise(cw, "KeyDown", new KeyEventArgs(Keys.Right));
+                Assert.Equal(Column(cw, 500) + 1, cw.GetSetCursorA);
+                Ui.Raise(g, "MouseDown", Ui.Mouse(5, 50));
+                Assert.Equal(30, cw.GetSetCursorA);
+            });
+        }
+
+        // A at sample a, B at sample b, by the status buttons and clicks
+        static void Place(ChildWindow cw, int a, int b)
+        {
+            Control g = (Control)cw.GetGraphPanel();
+            Ui.Status(cw, "A").PerformClick();
+            Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, a), 50));
+            Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, a), 50));
+            Ui.Status(cw, "A").PerformClick();
+            Ui.Status(cw, "B").PerformClick();
+            Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, b), 50));
+            Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, b), 50));
+            Ui.Status(cw, "B").PerformClick();
+        }
+
+        [Fact]
+        public void J5_EachModeCountsItsValue()
+        {
+            Ui.Run(() =>
+            {
+                MainForm main = Ui.Start(Sor.Line().Write("line.sor"));
+                ChildWindow cw = Active(main);
+                ToolStripItem result = Ui.Status(cw, "toolStripStatusLabel3");
+                Place(cw, 400, 1000);
+                Assert.Equal("2P", Ui.Status(cw, "LRegim").Text);
+                Near(result, 600 * 0.00143 + 0.5 - 0.04, 600 * 0.00143 + 0.5 + 0.04);
+
+                main.Item("mlsa").PerformClick();
+                Place(cw, 100, 650);
+                Assert.Equal("LSA", Ui.Status(cw, "LRegim").Text);
+                Near(result, 0.34, 0.36);
+                Assert.True(cw.drawLSAline);
+
+                main.Item("mref").PerformClick();
+                Place(cw, 1490, 1505);
+                // 12.5 dB of peak over 0.3 dB of loss and 15 samples of slope:
+                // -80 dB + 10 lg(10^(12.18 / 5) - 1) + 10 lg(100 ns)
+                Near(result, -35.8, -35.5);
+
+                main.Item("morl").PerformClick();
+                Place(cw, 30, 2480);
+                Near(result, 20, 60);
+
+                Place(cw, 1000, 700);
+                main.Item("m5p").PerformClick();
+                Assert.Equal("5P", Ui.Status(cw, "LRegim").Text);
+                Assert.Equal(cw.GetSetCursorB, cw.GetSetCursorM);
+                Assert.True(cw.GetSetCursorLL < cw.GetSetCursorLR && cw.GetSetCursorLR < cw.GetSetCursorM);
+                Assert.True(cw.GetSetCursorM < cw.GetSetCursorRL && cw.GetSetCursorRL < cw.GetSetCursorRR);
+                Near(result, 0.46, 0.54);
+            });
+        }
+
+        [Fact]
+        public void J6_ZoomRectangleScrollAndCancel()
+        {
+            Ui.Run(() =>
+            {
+                MainForm main = Ui.Start(Sor.Line().Write("line.sor"));
+                ChildWindow cw = Active(main);
+                Info inf = (Info)cw.GetInfo(0);
+                ScrollBar h = Ui.Find<HScrollBar>(cw, "hScrollBar1");
+                Control g = (Control)cw.GetGraphPanel();
+                main.Item("mzoomin").PerformClick();
+                Assert.Equal(2, cw.kosX);
+                Assert.True(h.Visible);
+                Assert.Equal(2f * (g.Width - 30) / 3000, cw.GetCurOTDRDec(), 4);
+
+                h.Value = 100;
+                Ui.Raise(h, "Scroll", new ScrollEventArgs(ScrollEventType.ThumbPosition, 100));
+                Assert.Equal(100, (int)Ui.Field(cw, "firstX"));
+                main.Item("mzoomout").PerformClick();
+                Assert.Equal(1, cw.kosX);
+
+                int w = g.Width - 30;
+                main.Item("mzoomrect").PerformClick();
+                Ui.Raise(g, "MouseDown", Ui.Mouse(130, 40));
+                Ui.Raise(g, "MouseUp", Ui.Mouse(330, 140));
+                main.Item("mzoomrect").PerformClick();
+                Assert.Equal(w / 200f, cw.kosX, 3);
+                Assert.Equal(100 * cw.kosX, (int)Ui.Field(cw, "firstX"), 0);
+                Assert.True(cw.kosY > 1);
+
+                main.Item("mzoomcancel").PerformClick();
+                Assert.Equal(1, cw.kosX);
+                Assert.Equal(1, cw.kosY);
+                Assert.False(h.Visible);
+            });
+        }
+    }
+}
