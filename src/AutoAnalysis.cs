@@ -56,13 +56,16 @@ namespace VisaViewer
             int W = Math.Max(3 * L, 30);                                                   // the fitting window
             int end = this.FindRazbrIdx();                                                 // where the noise begins
             if (end == 0) end = n - 1;
-            int k = this.FindSpad(0, (ushort)L, (ushort)end) + W;                          // past the launch
+            int from = this.FindSpad(0, (ushort)L, (ushort)end);                         // past the launch
+            int k = from + W;
 
-            // a step or a peak within each pulse along the fibre, measured between the lines fitted on each side
-            while (k + 2 * L + W + 2 < end)
+            // a step or a peak within each pulse along the fibre, measured between the lines fitted on each side:
+            // the whole stretch since the last event before it, a window after it
+            while (k + 5 * L + W + 3 < end)
             {
                 ushort i = this.FindMaxDelta((ushort)k, (ushort)L, (ushort)L);
-                int lf = i - W, lt = i - 1, rf = i + 2 * L + 2, rt = rf + W;
+                int lf = from, lt = i - 1, rf = i + 2 * L + 2, rt = rf + W;
+                if (rt >= end - 2 * L - 1) break;                                          // the end comes next
                 if ((Module1.abs(x[i] - x[i + L]) * 2 < inf.P_LT && this.AnalysPoint3(i, L) < 300) ||
                     !this.lsa2(&a1, &b1, &d1, lf, lt) || !this.lsa2(&a2, &b2, &d2, rf, rt))
                 {
@@ -94,12 +97,13 @@ namespace VisaViewer
                     this.SetRef((ushort)e, (short)Math.Round(d1 * 1000), (short)Math.Round(loss * 1000), m, er);
                 else
                     this.SetSvarka((ushort)e, (short)Math.Round(d1 * 1000), (short)Math.Round(loss * 1000), m);
-                k = e + L + 2 + W;
+                from = e + L + 2;
+                k = from + W;
             }
 
             // the end: the trace falls from the line of the last stretch into the noise by P_ET at least,
             // or ends in a reflection
-            int ef = Math.Max(k - W, end - 2 * L - W - 1), et = end - 2 * L - 1;
+            int ef = Math.Min(from, end - 2 * L - W - 1), et = end - 2 * L - 1;
             if (end < n - 1 && this.lsa2(&a1, &b1, &d1, ef, et))
             {
                 ushort top = this.FindMin((ushort)(et + 1), (ushort)(end - et - 1));
@@ -108,13 +112,14 @@ namespace VisaViewer
                 double fall = 0;
                 for (int j = end; j < Math.Min(n, end + W); j++) fall += x[j] / 1000.0 - (a1 * j + b1);
                 fall /= Math.Min(n, end + W) - end;
-                if ((er != 0 && er >= -inf.P_RT) || fall * 1000 >= inf.P_ET)
+                if (er == 0 || er < -inf.P_RT) er = 0;
+                if (er != 0 || fall * 1000 >= inf.P_ET)
                 {
                     int e = et + 1;
-                    if (er != 0 && er >= -inf.P_RT)
+                    if (er != 0)
                         while (e < top && (a1 * e + b1) - x[e] / 1000.0 < height / 2) e++;
                     else
-                        while (e < end && x[e] / 1000.0 - (a1 * e + b1) < inf.P_ET / 2000.0) e++;
+                        while (e < end && Math.Abs(x[e] / 1000.0 - (a1 * e + b1)) < inf.P_ET / 2000.0) e++;
                     m[0] = (ushort)ef; m[1] = (ushort)et; m[2] = (ushort)e; m[3] = (ushort)end; m[4] = (ushort)Math.Min(n - 1, end + W);
                     this.SetEND((ushort)e, (short)Math.Round(d1 * 1000), 0, m, er);
                 }

@@ -3107,7 +3107,7 @@ namespace VisaViewer
                 if (addMode)
                 {
                     SetEvent(addEventIndex, kTemp);
-                    info[curOTDR].P_ML4[addEventIndex - 1] = (int)((float)GetSetCursorLL * (float)info[curOTDR].P_DS / 10000);
+                    info[curOTDR].P_ML4[addEventIndex] = (int)((float)GetSetCursorLL * (float)info[curOTDR].P_DS / 10000);
                     FillEventTable();
                     RedrawGraph(false);
                 }
@@ -3750,6 +3750,7 @@ namespace VisaViewer
             set
             {
                 splitContainer2.Panel1Collapsed = !value;
+                panel1.Visible = value;
                 showTable = value;
 
                 FillEventTable();

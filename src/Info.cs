@@ -2082,7 +2082,7 @@ namespace VisaViewer
                 {
                     int nw = w + 1;
                     double left = mean(i - nw, i), right = mean(i + 1, i + nw + 1);
-                    if (Math.Abs(left - right) > 4 * sigma * Math.Sqrt(2.0 / nw) ||
+                    if (Math.Abs(left - right) > 3 * sigma * Math.Sqrt(2.0 / nw) ||
                         Math.Abs(src[i] - (left + right) / 2) > 4 * sigma) break;
                     w = nw;
                 }

@@ -100,7 +100,7 @@ namespace VisaViewer.Tests
     {
         public ushort[] Data;
         public int DS = 2000000, GI = 146800;   // a sample is 4.085 m
-        public short PWU = 100, NW = 1550, BC = 800, FT = 652;
+        public short PWU = 200, NW = 1550, BC = 800, FT = 652;
         public ushort LT = 200, RT = 40000, ET = 3000, AT = 30;
         public string Cable = "C-17", FibreId = "F-3", Operator = "Ivanov", Comment = "made by a test", CDF = "BC", TT = "ST";
         public List<Tuple<int, short, int, string>> Events = new List<Tuple<int, short, int, string>>();  // sample, loss, reflectance, code
@@ -109,7 +109,7 @@ namespace VisaViewer.Tests
 
         /// <summary>
         /// Samples of a fibre of n samples: 15 dB at the start and slope dB a sample, the steps of loss dB at
-        /// their samples, peaks of height dB over the pulse, and noise of sigma dB; past end only noise at 40 dB.
+        /// their samples, peaks of height dB over so many samples (the pulse), and noise of sigma dB; past end only noise at 40 dB.
         /// </summary>
         public static ushort[] Fibre(int n, double slope, double sigma, int end, params double[][] events)
         {
@@ -118,14 +118,15 @@ namespace VisaViewer.Tests
             for (int i = 0; i < n; i++)
             {
                 double level = 15 + slope * i;
+                bool peak = false;
                 foreach (double[] e in events)
                 {
                     if (i >= e[0]) level += e[1];
-                    if (i >= e[0] && i < e[0] + e[3]) level -= e[2];
+                    if (i >= e[0] && i < e[0] + e[3]) { level -= e[2]; peak = true; }
                 }
-                if (i >= end && end > 0) level = 40;
+                bool floor = i >= end && end > 0 && !peak;
                 double g = Math.Sqrt(-2 * Math.Log(1 - random.NextDouble())) * Math.Cos(2 * Math.PI * random.NextDouble());
-                data[i] = (ushort)Math.Max(0, Math.Round((level + (i >= end && end > 0 ? 3 * sigma + 1 : sigma) * g) * 1000));
+                data[i] = (ushort)Math.Max(0, Math.Round((floor ? 40 + (3 * sigma + 1) * g : level + sigma * g) * 1000));
             }
             return data;
         }
@@ -137,7 +138,7 @@ namespace VisaViewer.Tests
         public static Sor Line()
         {
             Sor s = new Sor { Data = Fibre(3000, 0.35 * MetresPerSample / 1000, 0.01, 2500,
-                new double[] { 700, 0.5, 0, 0 }, new double[] { 1500, 0.3, 12.5, 10 }, new double[] { 2500, 0, 8, 10 }) };
+                new double[] { 700, 0.5, 0, 0 }, new double[] { 1500, 0.3, 12.5, 10 }, new double[] { 2500, 0, 10, 10 }) };
             s.Events.Add(Tuple.Create(700, (short)500, 0, "0F9999"));
             s.Events.Add(Tuple.Create(1500, (short)300, -35000, "1F9999"));
             s.Events.Add(Tuple.Create(2500, (short)0, -20000, "1E9999"));

@@ -40,7 +40,7 @@ namespace VisaViewer.Tests
                 Assert.Equal(3, inf.P_TNKE);
                 ListView list = Ui.Find<ListView>(cw, "listViewInfo0");
                 Assert.Equal("1550 нм", list.Items[7].SubItems[1].Text);
-                Assert.Equal("100 нс", list.Items[8].SubItems[1].Text);
+                Assert.Equal("200 нс", list.Items[8].SubItems[1].Text);
                 Assert.Equal("12253.1 м", list.Items[9].SubItems[1].Text);
                 Assert.Equal("1.468", list.Items[12].SubItems[1].Text);
                 // the whole trace across the graph: the first column at 15 dB, the last before the end at 19.25 dB
@@ -202,8 +202,8 @@ namespace VisaViewer.Tests
                 main.Item("mref").PerformClick();
                 Place(cw, 1490, 1505);
                 // 12.5 dB of peak over 0.3 dB of loss and 15 samples of slope:
-                // -80 dB + 10 lg(10^(12.18 / 5) - 1) + 10 lg(100 ns)
-                Near(result, -35.8, -35.5);
+                // -80 dB + 10 lg(10^(12.18 / 5) - 1) + 10 lg(200 ns)
+                Near(result, -32.8, -32.5);
 
                 main.Item("morl").PerformClick();
                 Place(cw, 30, 2480);

@@ -1,0 +1,186 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace VisaViewer.Tests
+{
+    public class EventTests
+    {
+        static int Column(ChildWindow cw, int sample)
+        {
+            return (int)Math.Round(sample * cw.GetCurOTDRDec()) + 30;
+        }
+
+        static void Click(ChildWindow cw, int sample)
+        {
+            Control g = (Control)cw.GetGraphPanel();
+            Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, sample), 50));
+            Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, sample), 50));
+        }
+
+        // A at sample a, B at sample b
+        static void Place(ChildWindow cw, int a, int b)
+        {
+            Ui.Status(cw, "A").PerformClick();
+            Click(cw, a);
+            Ui.Status(cw, "A").PerformClick();
+            Ui.Status(cw, "B").PerformClick();
+            Click(cw, b);
+            Ui.Status(cw, "B").PerformClick();
+        }
+
+        static double Cell(DataGridView t, int row, int col)
+        {
+            return double.Parse((string)t.Rows[row].Cells[col].Value, CultureInfo.CurrentCulture);
+        }
+
+        // the place of each event in samples
+        static int[] Places(Info inf)
+        {
+            return Enumerable.Range(0, inf.P_TNKE).Select(i => (int)Math.Round(10000.0 * inf.P_EPT[i] / inf.P_DS)).ToArray();
+        }
+
+        [Fact]
+        public void J7_TheTableListsEditsAndDeletesEvents()
+        {
+            Ui.Run(() =>
+            {
+                MainForm main = Ui.Start(Sor.Line().Write("line.sor"));
+                ChildWindow cw = (ChildWindow)main.ActiveMdiChild;
+                Info inf = (Info)cw.GetInfo(0);
+                main.Item("mtable").PerformClick();
+                DataGridView t = Ui.Find<DataGridView>(cw, "Table1");
+                Assert.True(t.Visible);
+                Assert.Equal(3, t.Rows.Count);
+                Assert.Equal(700 * Sor.MetresPerSample / 1000, Cell(t, 0, 1), 2);
+                Assert.Equal(0.5, Cell(t, 0, 2), 3);
+                Assert.Equal(0.35, Cell(t, 0, 3), 3);
+                Assert.Equal(-35, Cell(t, 1, 4), 3);
+                Assert.Equal("event 2", t.Rows[1].Cells[5].Value);
+
+                DataGridViewCellParsingEventArgs edit = new DataGridViewCellParsingEventArgs(1, 5, "spliced 2026", typeof(string), new DataGridViewCellStyle());
+                Ui.Raise(t, "CellParsing", edit);
+                Assert.Equal("spliced 2026", inf.P_evCMT[1]);
+
+                Button delete = Ui.Find<Button>(cw, "bDelete");
+                Place(cw, 1400, 1600);
+                delete.PerformClick();
+                Assert.Equal(new[] { 700, 2500 }, Places(inf));
+                Assert.Equal(2, t.Rows.Count);
+                Assert.Equal("event 3", t.Rows[1].Cells[5].Value);
+                Place(cw, 2400, 2600);
+                delete.PerformClick();
+                Place(cw, 100, 800);
+                delete.PerformClick();
+                Assert.Equal(0, inf.P_TNKE);
+                Assert.Equal(0, t.Rows.Count);
+            });
+        }
+
+        [Fact]
+        public void J8_AddEventWithTheFiveCursorsAndItsType()
+        {
+            Ui.Run(() =>
+            {
+                Sor s = Sor.Line();
+                s.Events.RemoveAt(0);
+                MainForm main = Ui.Start(s.Write("line.sor"));
+                ChildWindow cw = (ChildWindow)main.ActiveMdiChild;
+                Info inf = (Info)cw.GetInfo(0);
+                main.Item("mtable").PerformClick();
+                DataGridView t = Ui.Find<DataGridView>(cw, "Table1");
+                Place(cw, 100, 600);
+
+                ((Button)cw.GetAddButton()).PerformClick();
+                Assert.Equal("5P", Ui.Status(cw, "LRegim").Text);
+                Assert.Equal(3, inf.P_TNKE);
+                Assert.InRange(Places(inf)[0], 597, 603);           // a column holds four samples
+                Control g = (Control)cw.GetGraphPanel();          // the main cursor dragged onto the splice
+                Ui.Raise(g, "MouseDown", Ui.Mouse(cw.GetSetCursorM, 50));
+                Ui.Raise(g, "MouseMove", Ui.Mouse(Column(cw, 700), 50));
+                Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, 700), 50));
+                Assert.InRange(Places(inf)[0], 697, 703);
+                Assert.Equal(new[] { 1500, 2500 }, Places(inf).Skip(1));
+                int ll = cw.GetSetCursorLL;                        // the far left cursor a little further left
+                Ui.Raise(g, "MouseDown", Ui.Mouse(ll, 50));
+                Ui.Raise(g, "MouseMove", Ui.Mouse(ll - 5, 50));
+                Ui.Raise(g, "MouseUp", Ui.Mouse(ll - 5, 50));
+                Assert.Equal(ll - 5, cw.GetSetCursorLL);
+                Assert.InRange(inf.P_EL[0], 460, 540);
+                Assert.Equal("0F9999", inf.P_EC[0]);
+                Assert.Equal(0, inf.P_ER[0]);
+                Assert.Equal(0.5, Cell(t, 0, 2), 1);
+
+                Ui.WhenShown<EventTypeSelect>(f => { Ui.Find<RadioButton>(f, "rBRef").Checked = true; Ui.Find<Button>(f, "bOK").PerformClick(); });
+                Ui.Find<Button>(cw, "bEventType").PerformClick();
+                Assert.Equal("1F9999", inf.P_EC[0]);
+                Assert.NotEqual(0, inf.P_ER[0]);
+                Ui.WhenShown<EventTypeSelect>(f => { Ui.Find<RadioButton>(f, "rBNon").Checked = true; Ui.Find<Button>(f, "bCancel").PerformClick(); });
+                Ui.Find<Button>(cw, "bEventType").PerformClick();
+                Assert.Equal("1F9999", inf.P_EC[0]);
+
+                ((Button)cw.GetOKButton()).PerformClick();
+                Assert.Equal("2P", Ui.Status(cw, "LRegim").Text);
+                Assert.Equal(3, t.Rows.Count);
+                Assert.True(((Button)cw.GetAddButton()).Visible);
+            });
+        }
+
+        [Fact]
+        public void J9_AnalysisFindsTheSpliceTheConnectorAndTheEnd()
+        {
+            Ui.Run(() =>
+            {
+                Sor s = Sor.Line();
+                s.Events.Clear();
+                MainForm main = Ui.Start(s.Write("line.sor"));
+                ChildWindow cw = (ChildWindow)main.ActiveMdiChild;
+                Info inf = (Info)cw.GetInfo(0);
+                main.Item("manalysis").PerformClick();
+
+                int[] at = Places(inf);
+                Assert.Equal(3, at.Length);
+                Assert.InRange(at[0], 695, 705);
+                Assert.InRange(at[1], 1495, 1505);
+                Assert.InRange(at[2], 2495, 2505);
+                Assert.Equal(new[] { "0F", "1F", "1E" }, inf.P_EC.Take(3).Select(c => c.Substring(0, 2)));
+                Assert.InRange(inf.P_EL[0], 450, 550);
+                Assert.InRange(inf.P_EL[1], 250, 350);
+                Assert.InRange(inf.P_ER[1], -33000, -32000);
+                Assert.InRange(inf.P_ER[2], -37500, -36500);
+                Assert.InRange(inf.P_ACI[0], 330, 370);
+            });
+        }
+
+        [Fact]
+        public void J10_FilterSmoothsANoisyTraceAndAgainRestoresIt()
+        {
+            Ui.Run(() =>
+            {
+                Sor s = Sor.Line();
+                s.Data = Sor.Fibre(3000, 0.35 * Sor.MetresPerSample / 1000, 0.1, 2500, new double[] { 700, 0.5, 0, 0 });
+                ushort[] raw = (ushort[])s.Data.Clone();
+                MainForm main = Ui.Start(s.Write("noisy.sor"));
+                ChildWindow cw = (ChildWindow)main.ActiveMdiChild;
+                Info inf = (Info)cw.GetInfo(0);
+                Func<int, int, double> noise = (from, to) => Math.Sqrt(Enumerable.Range(from, to - from)
+                    .Select(i => inf.P_DbData[i] - (15000 + 1.43 * i + (i >= 700 ? 500 : 0))).Select(d => d * d).Average());
+
+                main.Item("mfilter").PerformClick();
+                Assert.True(cw.Filtered);
+                Assert.InRange(noise(100, 2400), 0, 40);
+                // the splice keeps its size and its place: the trace crosses the middle of the step at 700
+                Func<int, int, double> mean = (from, to) => Enumerable.Range(from, to - from).Average(i => inf.P_DbData[i] - 1.43 * i);
+                Assert.InRange(mean(710, 750) - mean(650, 690), 450, 550);
+                double middle = (mean(710, 750) + mean(650, 690)) / 2;
+                Assert.InRange(Enumerable.Range(680, 40).First(i => inf.P_DbData[i] - 1.43 * i > middle), 697, 703);
+
+                main.Item("mfilter").PerformClick();
+                Assert.False(cw.Filtered);
+                Assert.Equal(raw, inf.P_DbData);
+            });
+        }
+    }
+}
