@@ -3685,6 +3685,7 @@ namespace VisaViewer
                 n[b] = n[N_OTDRMAX]; 
                 tabInfo[b] = tabInfo[N_OTDRMAX]; 
                 tabMap[b] = tabMap[N_OTDRMAX]; 
+                tabExit[b] = tabExit[N_OTDRMAX];
                 splitContainerInfo[b] = splitContainerInfo[N_OTDRMAX]; 
                 listViewInfo[b] = listViewInfo[N_OTDRMAX]; 
                 columnHeader1[b] = columnHeader1[N_OTDRMAX]; 
@@ -3708,6 +3709,7 @@ namespace VisaViewer
                 n[N_OTDRMAX] = null;
                 tabInfo[N_OTDRMAX] = null;
                 tabMap[N_OTDRMAX] = null;
+                tabExit[N_OTDRMAX] = null;
                 splitContainerInfo[N_OTDRMAX] = null;
                 listViewInfo[N_OTDRMAX] = null;
                 columnHeader1[N_OTDRMAX] = null;
@@ -3717,6 +3719,8 @@ namespace VisaViewer
                 labelColor[N_OTDRMAX] = null;
                 #endregion
                 #region MapPanel Copy
+                MapPanel[b] = MapPanel[N_OTDRMAX];
+                MapPanel[N_OTDRMAX] = null;
                 DbMin[b] = DbMin[N_OTDRMAX];
                 DbMax[b] = DbMax[N_OTDRMAX];
                 #endregion

@@ -752,7 +752,7 @@ namespace VisaViewer
 
         public void SetPulseItems(object[] t)
         {            
-            CBRange.Items.AddRange(t);
+            CBPulse.Items.AddRange(t);
         }
         
         public void SetRangeText(string t)

@@ -140,7 +140,7 @@ namespace VisaViewer
             for (int i = 0; i < n; i++)
             {
                 double z = i * spacingKm;
-                raw[i] = 2 + alpha * Math.Min(z, f.LengthKm);
+                raw[i] = 5 + alpha * Math.Min(z, f.LengthKm);
                 foreach (double[] e in f.Events)
                     if (z >= e[0]) raw[i] += e[1];
             }
@@ -181,7 +181,7 @@ namespace VisaViewer
             for (int i = 0; i < n; i++)
             {
                 double p = Math.Max(sum[i] / steps, sigma / 100);
-                t.Data[i] = (ushort)Math.Min(65535, Math.Round(-5000 * Math.Log10(p)));
+                t.Data[i] = (ushort)Math.Max(0, Math.Min(65535, Math.Round(-5000 * Math.Log10(p))));
             }
             return t;
         }
