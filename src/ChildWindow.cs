@@ -2694,6 +2694,7 @@ namespace VisaViewer
                 cur.SetXYData(h, DbMin[curOTDR], DbMax[curOTDR], w, kosX, firstX, kosY, firstY);
             }
 
+            buff.Graphics.ResetClip();      // DrawToBuffer leaves the clip of the traces behind
             DrawToBuffer();
             GraphP.Refresh();
             if (cur != null && cur.P_DbData != null) SetChW();
