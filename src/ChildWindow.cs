@@ -768,6 +768,8 @@ namespace VisaViewer
             decimal value;
             DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
+            foreach (ListViewItem item in listViewInfo[idx].Items)     // a new measurement replaces the values
+                while (item.SubItems.Count > 1) item.SubItems.RemoveAt(1);
             FileName[idx].SubItems.Add(fname);
             WaveLength[idx].SubItems.Add(Convert.ToString(info[idx].P_NW) + " нм");
             Device[idx].SubItems.Add(info[idx].P_SN);

@@ -59,7 +59,10 @@ namespace VisaViewer.Tests
                 // 4 km at 120 MHz: 1.702 m a sample; the end at 1.5 km, its reflection a pulse of 120 samples long
                 Assert.Equal(2351, m.P_DbData.Length);
                 Assert.InRange(End(m.P_DbData), 1500 / 1.702 + 118, 1500 / 1.702 + 122);
-                Assert.Equal("1550 нм", Ui.Find<ListView>(cw, "listViewInfo9").Items[7].SubItems[1].Text);
+                ListView list = Ui.Find<ListView>(cw, "listViewInfo9");
+                Assert.Equal("1550 нм", list.Items[7].SubItems[1].Text);
+                Assert.Equal("1 мкс", list.Items[8].SubItems[1].Text);
+                Assert.Equal("4001.0 м", list.Items[9].SubItems[1].Text);
 
                 Otdr.Current.FibreFile = FibreFile(3);
                 main.Item("mmeasure").PerformClick();
