@@ -232,8 +232,7 @@ namespace VisaViewer
             m.P_ET = 3000;
             m.P_FileName = name;
             m.P_Show = true;
-            m.SetKeyEvents(0, new int[0], new short[0], new short[0], new int[0], new string[0], new string[0],
-                           new int[0], new int[0], new int[0], new int[0], new int[0], new string[0]);
+            m.P_TNKE = 0;                                       // the events of the measurement before go
             cw.FillInfoWnd(name, idx);
             cw.wasMeasured = true;
             float max = 0;

@@ -193,9 +193,6 @@ namespace VisaViewer
             }
             if (!gen || !sup || !fxd || !data)
                 throw new InvalidDataException("a block the trace needs is missing");
-            if (info.P_EPT == null)
-                info.SetKeyEvents(0, new int[0], new short[0], new short[0], new int[0], new string[0], new string[0],
-                                  new int[0], new int[0], new int[0], new int[0], new int[0], new string[0]);
         }
     }
 }

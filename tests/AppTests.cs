@@ -12,12 +12,6 @@ namespace VisaViewer.Tests
 {
     public class AppTests
     {
-        static Params OpenParams(ChildWindow cw, int idx)
-        {
-            Ui.Raise(Ui.Find<ListView>(cw, "listViewInfo" + idx), "ColumnClick", new ColumnClickEventArgs(0));
-            return Application.OpenForms.OfType<Params>().Single(p => p.Visible);
-        }
-
         [Fact]
         public void J11_ParamsShowsTheTraceAndKeepsTheEditsOnOkOnly()
         {
@@ -26,7 +20,7 @@ namespace VisaViewer.Tests
                 MainForm main = Ui.Start(Sor.Line().Write("line.sor"));
                 ChildWindow cw = (ChildWindow)main.ActiveMdiChild;
                 Info inf = (Info)cw.GetInfo(0);
-                Params p = OpenParams(cw, 0);
+                Params p = Ui.OpenParams(cw, 0);
                 Assert.Equal(3, Ui.Find<TabControl>(p, "tabControlParams").TabCount);
                 Assert.Equal("C-17", Ui.Find<TextBox>(p, "TBCable").Text);
                 Assert.Equal("Ivanov", Ui.Find<TextBox>(p, "TBOperator").Text);
@@ -47,7 +41,7 @@ namespace VisaViewer.Tests
                 Assert.Equal("Petrov", inf.P_OP);
                 Assert.Equal(655, inf.P_FT);
 
-                p = OpenParams(cw, 0);
+                p = Ui.OpenParams(cw, 0);
                 Assert.Equal("C-18", Ui.Find<TextBox>(p, "TBCable").Text);
                 Assert.Equal("G.655", Ui.Find<ComboBox>(p, "CBVoloknoType").Text);
                 Ui.Find<TextBox>(p, "TBCable").Text = "C-19";
@@ -55,7 +49,7 @@ namespace VisaViewer.Tests
                 Ui.Find<Button>(p, "BEscape").PerformClick();
                 Assert.Equal("C-18", inf.P_CID);
                 Assert.Equal(655, inf.P_FT);
-                Assert.Equal("C-18", Ui.Find<TextBox>(OpenParams(cw, 0), "TBCable").Text);
+                Assert.Equal("C-18", Ui.Find<TextBox>(Ui.OpenParams(cw, 0), "TBCable").Text);
             });
         }
 
@@ -95,7 +89,7 @@ namespace VisaViewer.Tests
                     Assert.Equal("Событие", Ui.Find<DataGridView>(cw, "Table1").Columns[0].HeaderText);
                     Assert.Equal("Файл", main.MainMenuStrip.Items[0].Text);
                     Assert.EndsWith("дБ", Ui.Status(cw, "toolStripStatusLabel3").Text);
-                    Assert.Equal("Кабель", Ui.Find<Label>(OpenParams(cw, 0), "Cable").Text);
+                    Assert.Equal("Кабель", Ui.Find<Label>(Ui.OpenParams(cw, 0), "Cable").Text);
                     main.Item("English").PerformClick();
                     Assert.Equal("File name", list.Items[0].Text);
                     Assert.Equal("File", main.MainMenuStrip.Items[0].Text);

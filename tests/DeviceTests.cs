@@ -41,7 +41,7 @@ namespace VisaViewer.Tests
                 // range 1 km at 480 MHz: 0.4255 m a sample; the fibre ends at 1.5 km, past the range
                 Assert.Equal(2351, m.P_DbData.Length);
 
-                Params p = OpenParamsOf(cw, 9);
+                Params p = Ui.OpenParams(cw, 9);
                 Ui.Find<ComboBox>(p, "CBRange").SelectedIndex = 2;
                 Ui.Raise(Ui.Find<ComboBox>(p, "CBRange"), "SelectionChangeCommitted", EventArgs.Empty);
                 ComboBox pulse = Ui.Find<ComboBox>(p, "CBPulse");
@@ -81,12 +81,6 @@ namespace VisaViewer.Tests
                 tabs.SelectedIndex = 2;
                 Assert.Empty(main.MdiChildren);
             });
-        }
-
-        static Params OpenParamsOf(ChildWindow cw, int idx)
-        {
-            Ui.Raise(Ui.Find<ListView>(cw, "listViewInfo" + idx), "ColumnClick", new ColumnClickEventArgs(0));
-            return Application.OpenForms.OfType<Params>().Single(p => p.Visible);
         }
 
         [Fact]

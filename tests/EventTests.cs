@@ -8,29 +8,6 @@ namespace VisaViewer.Tests
 {
     public class EventTests
     {
-        static int Column(ChildWindow cw, int sample)
-        {
-            return (int)Math.Round(sample * cw.GetCurOTDRDec()) + 30;
-        }
-
-        static void Click(ChildWindow cw, int sample)
-        {
-            Control g = (Control)cw.GetGraphPanel();
-            Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, sample), 50));
-            Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, sample), 50));
-        }
-
-        // A at sample a, B at sample b
-        static void Place(ChildWindow cw, int a, int b)
-        {
-            Ui.Status(cw, "A").PerformClick();
-            Click(cw, a);
-            Ui.Status(cw, "A").PerformClick();
-            Ui.Status(cw, "B").PerformClick();
-            Click(cw, b);
-            Ui.Status(cw, "B").PerformClick();
-        }
-
         static double Cell(DataGridView t, int row, int col)
         {
             return double.Parse((string)t.Rows[row].Cells[col].Value, CultureInfo.CurrentCulture);
@@ -65,14 +42,14 @@ namespace VisaViewer.Tests
                 Assert.Equal("spliced 2026", inf.P_evCMT[1]);
 
                 Button delete = Ui.Find<Button>(cw, "bDelete");
-                Place(cw, 1400, 1600);
+                Ui.Place(cw, 1400, 1600);
                 delete.PerformClick();
                 Assert.Equal(new[] { 700, 2500 }, Places(inf));
                 Assert.Equal(2, t.Rows.Count);
                 Assert.Equal("event 3", t.Rows[1].Cells[5].Value);
-                Place(cw, 2400, 2600);
+                Ui.Place(cw, 2400, 2600);
                 delete.PerformClick();
-                Place(cw, 100, 800);
+                Ui.Place(cw, 100, 800);
                 delete.PerformClick();
                 Assert.Equal(0, inf.P_TNKE);
                 Assert.Equal(0, t.Rows.Count);
@@ -91,7 +68,7 @@ namespace VisaViewer.Tests
                 Info inf = (Info)cw.GetInfo(0);
                 main.Item("mtable").PerformClick();
                 DataGridView t = Ui.Find<DataGridView>(cw, "Table1");
-                Place(cw, 100, 600);
+                Ui.Place(cw, 100, 600);
 
                 ((Button)cw.GetAddButton()).PerformClick();
                 Assert.Equal("5P", Ui.Status(cw, "LRegim").Text);
@@ -99,8 +76,8 @@ namespace VisaViewer.Tests
                 Assert.InRange(Places(inf)[0], 597, 603);           // a column holds four samples
                 Control g = (Control)cw.GetGraphPanel();          // the main cursor dragged onto the splice
                 Ui.Raise(g, "MouseDown", Ui.Mouse(cw.GetSetCursorM, 50));
-                Ui.Raise(g, "MouseMove", Ui.Mouse(Column(cw, 700), 50));
-                Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, 700), 50));
+                Ui.Raise(g, "MouseMove", Ui.Mouse(Ui.Column(cw, 700), 50));
+                Ui.Raise(g, "MouseUp", Ui.Mouse(Ui.Column(cw, 700), 50));
                 Assert.InRange(Places(inf)[0], 697, 703);
                 Assert.Equal(new[] { 1500, 2500 }, Places(inf).Skip(1));
                 int ll = cw.GetSetCursorLL;                        // the far left cursor a little further left

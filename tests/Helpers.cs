@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text;
@@ -29,15 +30,10 @@ namespace VisaViewer.Tests
             jobs.Add(() =>
             {
                 try { test(); } catch (Exception e) { error = e; }
-                finally { foreach (Form f in new List<Form>(Application.OpenForms.Count > 0 ? Forms() : new Form[0])) f.Dispose(); done.Set(); }
+                finally { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Dispose(); done.Set(); }
             });
             done.Wait();
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
-        }
-
-        static IEnumerable<Form> Forms()
-        {
-            foreach (Form f in Application.OpenForms) yield return f;
         }
 
         /// <summary>Raises the event of a control as the user's mouse or keyboard does (OnMouseDown and the like).</summary>
@@ -83,6 +79,38 @@ namespace VisaViewer.Tests
         public static object Field(object o, string name)
         {
             return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        /// <summary>The screen column of a sample of the window's current trace.</summary>
+        public static int Column(ChildWindow cw, int sample)
+        {
+            return (int)Math.Round(sample * cw.GetCurOTDRDec()) + 30;
+        }
+
+        /// <summary>A click on the graph at a sample.</summary>
+        public static void Click(ChildWindow cw, int sample)
+        {
+            Control g = (Control)cw.GetGraphPanel();
+            Raise(g, "MouseDown", Mouse(Column(cw, sample), 50));
+            Raise(g, "MouseUp", Mouse(Column(cw, sample), 50));
+        }
+
+        /// <summary>Cursor A at sample a, B at sample b, by the status buttons and clicks; B is the current one.</summary>
+        public static void Place(ChildWindow cw, int a, int b)
+        {
+            Status(cw, "A").PerformClick();
+            Click(cw, a);
+            Status(cw, "A").PerformClick();
+            Status(cw, "B").PerformClick();
+            Click(cw, b);
+            Status(cw, "B").PerformClick();
+        }
+
+        /// <summary>The parameters window that a click on the header of the trace's list opens.</summary>
+        public static Params OpenParams(ChildWindow cw, int idx)
+        {
+            Raise(Find<ListView>(cw, "listViewInfo" + idx), "ColumnClick", new ColumnClickEventArgs(0));
+            return Application.OpenForms.OfType<Params>().Single(p => p.Visible);
         }
 
         /// <summary>The main window shown, as the program starts it.</summary>

@@ -15,12 +15,6 @@ namespace VisaViewer.Tests
             return (ChildWindow)main.ActiveMdiChild;
         }
 
-        // the screen column of a sample of the current trace
-        static int Column(ChildWindow cw, int sample)
-        {
-            return (int)Math.Round(sample * cw.GetCurOTDRDec()) + 30;
-        }
-
         // the number a status label shows lies between lo and hi
         static void Near(ToolStripItem label, double lo, double hi)
         {
@@ -49,7 +43,7 @@ namespace VisaViewer.Tests
                 float max = ((float[])Ui.Field(cw, "DbMax"))[0];
                 Assert.Equal(g.Width - 30, inf.XYData.Length);
                 Assert.InRange(inf.XYData[0].X, 20 + h * 15.0 / max - 2, 20 + h * 15.0 / max + 2);
-                int end = Column(cw, 2490) - 30;
+                int end = Ui.Column(cw, 2490) - 30;
                 Assert.InRange(inf.XYData[end].X, 20 + h * 19.25 / max - 2, 20 + h * 19.25 / max + 2);
             });
         }
@@ -92,9 +86,9 @@ namespace VisaViewer.Tests
                 Assert.False(((RadioButton)cw.GetReperButton(1)).Checked);
                 // the second trace, half as long, drawn on the distance scale of the first
                 Info a = (Info)cw.GetInfo(0), b = (Info)cw.GetInfo(1);
-                int c = Column(cw, 600) - 30;
+                int c = Ui.Column(cw, 600) - 30;
                 Assert.InRange(b.XYData[c].X, a.XYData[c].X - 2, a.XYData[c].X + 2);
-                Assert.True(b.XYData[Column(cw, 1400) - 30].X > 0 && b.XYData[Column(cw, 1600) - 30].X == 0);
+                Assert.True(b.XYData[Ui.Column(cw, 1400) - 30].X > 0 && b.XYData[Ui.Column(cw, 1600) - 30].X == 0);
 
                 CheckBox visible = cw.checkBoxVisible[1];
                 Ui.Raise(visible, "Click", EventArgs.Empty);
@@ -147,38 +141,24 @@ namespace VisaViewer.Tests
                 ChildWindow cw = Active(main);
                 Control g = (Control)cw.GetGraphPanel();
                 Ui.Status(cw, "B").PerformClick();
-                Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, 1000), 50));
-                Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, 1000), 50));
-                Assert.Equal(Column(cw, 1000), cw.GetSetCursorB);
+                Ui.Raise(g, "MouseDown", Ui.Mouse(Ui.Column(cw, 1000), 50));
+                Ui.Raise(g, "MouseUp", Ui.Mouse(Ui.Column(cw, 1000), 50));
+                Assert.Equal(Ui.Column(cw, 1000), cw.GetSetCursorB);
                 // 1000 samples of 4.085 m, 15 + 1.43 + 0.5 dB
                 Assert.StartsWith("4.1 km; 16.9", Ui.Status(cw, "LCursorB").Text.Replace(',', '.'));
 
                 Ui.Status(cw, "B").PerformClick();
                 Ui.Status(cw, "A").PerformClick();
-                Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, 400), 50));
-                Ui.Raise(g, "MouseMove", Ui.Mouse(Column(cw, 500), 50));
-                Assert.Equal(Column(cw, 500), cw.GetSetCursorA);
-                Assert.Equal(Column(cw, 1000), cw.GetSetCursorB);
-                Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, 500), 50));
+                Ui.Raise(g, "MouseDown", Ui.Mouse(Ui.Column(cw, 400), 50));
+                Ui.Raise(g, "MouseMove", Ui.Mouse(Ui.Column(cw, 500), 50));
+                Assert.Equal(Ui.Column(cw, 500), cw.GetSetCursorA);
+                Assert.Equal(Ui.Column(cw, 1000), cw.GetSetCursorB);
+                Ui.Raise(g, "MouseUp", Ui.Mouse(Ui.Column(cw, 500), 50));
                 Ui.Raise(cw, "KeyDown", new KeyEventArgs(Keys.Right));
-                Assert.Equal(Column(cw, 500) + 1, cw.GetSetCursorA);
+                Assert.Equal(Ui.Column(cw, 500) + 1, cw.GetSetCursorA);
                 Ui.Raise(g, "MouseDown", Ui.Mouse(5, 50));
                 Assert.Equal(30, cw.GetSetCursorA);
             });
-        }
-
-        // A at sample a, B at sample b, by the status buttons and clicks
-        static void Place(ChildWindow cw, int a, int b)
-        {
-            Control g = (Control)cw.GetGraphPanel();
-            Ui.Status(cw, "A").PerformClick();
-            Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, a), 50));
-            Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, a), 50));
-            Ui.Status(cw, "A").PerformClick();
-            Ui.Status(cw, "B").PerformClick();
-            Ui.Raise(g, "MouseDown", Ui.Mouse(Column(cw, b), 50));
-            Ui.Raise(g, "MouseUp", Ui.Mouse(Column(cw, b), 50));
-            Ui.Status(cw, "B").PerformClick();
         }
 
         [Fact]
@@ -189,27 +169,27 @@ namespace VisaViewer.Tests
                 MainForm main = Ui.Start(Sor.Line().Write("line.sor"));
                 ChildWindow cw = Active(main);
                 ToolStripItem result = Ui.Status(cw, "toolStripStatusLabel3");
-                Place(cw, 400, 1000);
+                Ui.Place(cw, 400, 1000);
                 Assert.Equal("2P", Ui.Status(cw, "LRegim").Text);
                 Near(result, 600 * 0.00143 + 0.5 - 0.04, 600 * 0.00143 + 0.5 + 0.04);
 
                 main.Item("mlsa").PerformClick();
-                Place(cw, 100, 650);
+                Ui.Place(cw, 100, 650);
                 Assert.Equal("LSA", Ui.Status(cw, "LRegim").Text);
                 Near(result, 0.34, 0.36);
                 Assert.True(cw.drawLSAline);
 
                 main.Item("mref").PerformClick();
-                Place(cw, 1490, 1505);
+                Ui.Place(cw, 1490, 1505);
                 // 12.5 dB of peak over 0.3 dB of loss and 15 samples of slope:
                 // -80 dB + 10 lg(10^(12.18 / 5) - 1) + 10 lg(200 ns)
                 Near(result, -32.8, -32.5);
 
                 main.Item("morl").PerformClick();
-                Place(cw, 30, 2480);
+                Ui.Place(cw, 30, 2480);
                 Near(result, 20, 60);
 
-                Place(cw, 1000, 700);
+                Ui.Place(cw, 1000, 700);
                 main.Item("m5p").PerformClick();
                 Assert.Equal("5P", Ui.Status(cw, "LRegim").Text);
                 Assert.Equal(cw.GetSetCursorB, cw.GetSetCursorM);
