@@ -132,6 +132,37 @@ namespace VisaViewer.Tests
         }
 
         [Fact]
+        public void AnalysisFollowsTheTracesThresholds()
+        {
+            Ui.Run(() =>
+            {
+                Sor s = Sor.Line();
+                s.Events.Clear();
+                s.LT = 600;                // the 0.5 dB splice is below it
+                s.RT = 30000;              // the -32.6 dB connector too: a 0.3 dB loss, below 0.6 dB
+                MainForm main = Ui.Start(s.Write("strict.sor"));
+                Info inf = (Info)((ChildWindow)main.ActiveMdiChild).GetInfo(0);
+                main.Item("manalysis").PerformClick();
+                Assert.Equal(new[] { 2500 }, Places(inf));
+
+                s.LT = 200;                // the connector now a loss without a reflection, the end a fall
+                main.OpenFile(s.Write("lax.sor"));
+                inf = (Info)((ChildWindow)main.ActiveMdiChild).GetInfo(1);
+                main.Item("manalysis").PerformClick();
+                Assert.Equal(3, inf.P_TNKE);
+                Assert.Equal(new[] { "0F", "0F", "1E" }, inf.P_EC.Take(3).Select(c => c.Substring(0, 2)));
+                Assert.Equal(0, inf.P_ER[1]);
+                Assert.Equal(0, inf.P_ER[2]);
+
+                s.Data = s.Data.Take(2490).ToArray();  // a fibre longer than the trace: no end
+                main.OpenFile(s.Write("long.sor"));
+                inf = (Info)((ChildWindow)main.ActiveMdiChild).GetInfo(2);
+                main.Item("manalysis").PerformClick();
+                Assert.Equal(new[] { "0F", "0F" }, inf.P_EC.Take(inf.P_TNKE).Select(c => c.Substring(0, 2)));
+            });
+        }
+
+        [Fact]
         public void J10_FilterSmoothsANoisyTraceAndAgainRestoresIt()
         {
             Ui.Run(() =>

@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -67,6 +69,39 @@ namespace VisaViewer.Tests
                 Assert.Equal(2, main.MdiChildren.Length);
                 Assert.NotNull(((ChildWindow)main.MdiChildren[0]).GetInfo(8));
                 Assert.Equal(0, Active(main).GetCurOTDR());
+            });
+        }
+
+        [Fact]
+        public void TheReaderRefusesBrokenFilesAndScalesTheSamples()
+        {
+            Ui.Run(() =>
+            {
+                MainForm main = Ui.Start();
+                int refused = 0;
+                main.Say = t => refused++;
+                byte[] good = Sor.Line().Bytes();
+                string path = Sor.Line().Write("t.sor");
+                Action<byte[]> open = bytes => { File.WriteAllBytes(path, bytes); main.OpenFile(path); };
+
+                open(good.Take(good.Length - 3000).ToArray());                      // cut inside the samples
+                byte[] issue1 = (byte[])good.Clone();
+                issue1[4] = 100;                                                   // the map of issue 1
+                open(issue1);
+                byte[] noData = (byte[])good.Clone();
+                int at = Encoding.ASCII.GetString(noData).IndexOf("DataPts");     // the map names another block
+                noData[at] = (byte)'X';
+                open(noData);
+                Assert.Equal(3, refused);
+                Assert.Empty(main.MdiChildren);
+
+                Sor twice = Sor.Line();
+                byte[] scaled = twice.Bytes();
+                int sf = Encoding.ASCII.GetString(scaled).LastIndexOf("DataPts") + 8 + 4 + 2 + 4;
+                BitConverter.GetBytes((short)2000).CopyTo(scaled, sf);
+                open(scaled);
+                Assert.Equal(3, refused);
+                Assert.Equal(2 * twice.Data[100], ((Info)Active(main).GetInfo(0)).P_DbData[100]);
             });
         }
 
