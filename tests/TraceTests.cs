@@ -24,6 +24,19 @@ namespace VisaViewer.Tests
             Assert.True(v >= lo && v <= hi, label.Text + " not in " + lo + ".." + hi);
         }
 
+        // the event markers under the graph: runs of drawn columns along the rows of their icons
+        static int Icons(ChildWindow cw)
+        {
+            Control g = (Control)cw.GetGraphPanel();
+            Bitmap b = new Bitmap(g.Width, g.Height);
+            g.DrawToBitmap(b, new Rectangle(Point.Empty, g.Size));
+            Func<int, bool> drawn = x => Enumerable.Range(g.Height - 25, 10).Any(y => b.GetPixel(x, y).GetBrightness() < 0.6f);
+            int runs = 0;
+            for (int x = 34; x < g.Width; x++)
+                if (drawn(x) && !drawn(x - 1) && !drawn(x - 2) && !drawn(x - 3)) runs++;
+            return runs;
+        }
+
         [Fact]
         public void J1_OpenShowsTheCurveAndTheParameters()
         {
@@ -116,7 +129,9 @@ namespace VisaViewer.Tests
                 MainForm main = Ui.Start(Sor.Line().Write("a.sor"), shortOne.Write("b.sor"));
                 ChildWindow cw = Active(main);
                 Assert.Equal(1, cw.GetCurOTDR());
+                Assert.Equal(1, Icons(cw));                      // the markers of the current trace's events alone
                 ((RadioButton)cw.GetReperButton(0)).PerformClick();
+                Assert.Equal(3, Icons(cw));
                 Assert.Equal(0, cw.GetCurOTDR());
                 Assert.False(((RadioButton)cw.GetReperButton(1)).Checked);
                 // the second trace, half as long, drawn on the distance scale of the first
