@@ -267,6 +267,10 @@ namespace VisaViewer.Tests
                 h.Value = 100;
                 Ui.Raise(h, "Scroll", new ScrollEventArgs(ScrollEventType.ThumbPosition, 100));
                 Assert.Equal(100, (int)Ui.Field(cw, "firstX"));
+                Point second = inf.XYData[1];
+                Ui.Raise(cw, "KeyDown", new KeyEventArgs(Keys.Right));   // the view moves one column on
+                Assert.Equal(101, h.Value);
+                Assert.Equal(second, inf.XYData[0]);
                 main.Item("mzoomout").PerformClick();
                 Assert.Equal(1, cw.kosX);
 
