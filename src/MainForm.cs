@@ -48,12 +48,13 @@ namespace VisaViewer
             SetTexts();
 
             Shown += (s, e) => { foreach (string f in files) OpenFile(f); };
+            // the scale of the traces is shared by all windows: the active one sets it again
+            MdiChildActivate += (s, e) => Child(c => c.RedrawGraph(false));
         }
 
         private ToolStripMenuItem Add(string name, EventHandler click)
         {
-            ToolStripMenuItem item = new ToolStripMenuItem(name, null, click, name);
-            return item;
+            return new ToolStripMenuItem(name, null, click, name);
         }
 
         private void Add(string name, params ToolStripMenuItem[] items)

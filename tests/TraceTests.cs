@@ -78,10 +78,19 @@ namespace VisaViewer.Tests
                 Assert.Empty(main.MdiChildren);
 
                 string f = Sor.Line().Write("t.sor");
-                for (int i = 0; i < 10; i++) main.OpenFile(f);
+                for (int i = 0; i < 9; i++) main.OpenFile(f);
+                Sor shortOne = Sor.Line();
+                shortOne.Events.Clear();
+                shortOne.Data = shortOne.Data.Take(1500).ToArray();
+                main.OpenFile(shortOne.Write("short.sor"));
                 Assert.Equal(2, main.MdiChildren.Length);
-                Assert.NotNull(((ChildWindow)main.MdiChildren[0]).GetInfo(8));
+                ChildWindow first = (ChildWindow)main.MdiChildren[0];
+                Assert.NotNull(first.GetInfo(8));
                 Assert.Equal(0, Active(main).GetCurOTDR());
+                // back in the first window its cursors are read on its own scale
+                first.Activate();
+                Assert.Same(first, main.ActiveMdiChild);
+                Assert.Equal((((Control)first.GetGraphPanel()).Width - 30) / 3000f, first.GetCurOTDRDec(), 4);
             });
         }
 
