@@ -2889,17 +2889,7 @@ namespace VisaViewer
                 GetSetCursorRL = m + d / 2;
                 GetSetCursorRR = m + 2 * d;
                 Current5Cursor = 0;
-
-                if (addMode)
-                {   // the new event, non-reflective at first, at the main cursor
-                    addEventIndex = info[curOTDR].P_TNKE;
-                    info[curOTDR].P_TNKE = (short)(addEventIndex + 1);
-                    info[curOTDR].IncrementEventMas();
-                    info[curOTDR].P_EC[addEventIndex] = "0F9999";
-                    info[curOTDR].P_LMT[addEventIndex] = "LS";
-                    info[curOTDR].P_evCMT[addEventIndex] = " ";
-                }
-                ChangeMainCursor(m);
+                ChangeMainCursor(m);            // in add mode it places the new event there
             }
             else
             {
@@ -4324,6 +4314,13 @@ namespace VisaViewer
 
         private void BAddEvent_Click(object sender, EventArgs e)
         {
+            // the new event, non-reflective at first, that the main cursor of 5P places
+            addEventIndex = info[curOTDR].P_TNKE;
+            info[curOTDR].P_TNKE = (short)(addEventIndex + 1);
+            info[curOTDR].IncrementEventMas();
+            info[curOTDR].P_EC[addEventIndex] = "0F9999";
+            info[curOTDR].P_LMT[addEventIndex] = "LS";
+            info[curOTDR].P_evCMT[addEventIndex] = " ";
             SetEventControlsVisibility(false);
         }
         private void SetEventControlsVisibility(bool p)

@@ -72,6 +72,7 @@ namespace VisaViewer.Tests
 
                 ((Button)cw.GetAddButton()).PerformClick();
                 Assert.Equal("5P", Ui.Status(cw, "LRegim").Text);
+                main.Item("m5p").PerformClick();                   // 5P again adds no second event
                 Assert.Equal(3, inf.P_TNKE);
                 Assert.InRange(Places(inf)[0], 597, 603);           // a column holds four samples
                 Control g = (Control)cw.GetGraphPanel();          // the main cursor dragged onto the splice
