@@ -4153,6 +4153,7 @@ namespace VisaViewer
                 pWnd.SetWaveLengthText(WaveLength[i].SubItems[1].Text);
                 pWnd.SetRangeText(Range[i].SubItems[1].Text);
                 pWnd.SetPulseText(Pulse[i].SubItems[1].Text);
+                pWnd.SetAverageTText(TAverage[i].SubItems[1].Text);
             }
             pWnd.SetGI(Convert.ToString(inf.P_GI / 100000m));
             pWnd.GetSetLT = Convert.ToString(inf.P_LT / 1000m);
@@ -4175,7 +4176,7 @@ namespace VisaViewer
                     WaveLength[j].SubItems[1].Text = p.GetWave();
                     Range[j].SubItems[1].Text = p.GetRange();
                     Pulse[j].SubItems[1].Text = p.GetPulse();
-                    if (p.GetAverageT() != "") TAverage[j].SubItems[1].Text = p.GetAverageT();
+                    TAverage[j].SubItems[1].Text = p.GetAverageT();
                     n[j].SubItems[1].Text = p.GetGI();
                 }
                 if (pWnd == p) pWnd = null;

@@ -92,8 +92,6 @@ namespace VisaViewer
             WAVE_LENGTH = new string[] { "1310 нм", "1550 нм", "1625 нм" };
             CBRange.Items.AddRange(RANGE);
             CBAverageT.Items.AddRange(T_AVERAGE);
-            SetRI(0);
-            SetAT(0);
         }
 
         // the pulses that the chosen range allows: the longer the range, the longer the pulses
@@ -767,6 +765,13 @@ namespace VisaViewer
             CBPulse.Items.Clear();
             CBPulse.Items.Add(t);
             CBPulse.SelectedIndex=0;
+        }
+
+        public void SetAverageTText(string t)
+        {
+            CBAverageT.Items.Clear();
+            CBAverageT.Items.Add(t);
+            CBAverageT.SelectedIndex = 0;
         }
 
         public void SetWaveLengthText(string t)

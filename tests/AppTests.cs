@@ -29,6 +29,7 @@ namespace VisaViewer.Tests
                 Assert.Equal("ST", Ui.Find<ComboBox>(p, "CBOtdrType").Text);
                 Assert.Equal("1550 нм", Ui.Find<ComboBox>(p, "CBWaveLength").Text);
                 Assert.Equal("1.468", Ui.Find<MaskedTextBox>(p, "MTBN").Text);
+                Assert.Equal("30 c", Ui.Find<ComboBox>(p, "CBAverageT").Text);
                 Assert.Equal(0.2m, decimal.Parse(p.GetSetLT, CultureInfo.CurrentCulture));
                 Assert.Equal("Maker", Ui.Find<Label>(p, "LProducer").Text);
                 Assert.Equal("12345", Ui.Find<Label>(p, "LSerialNumberMainModule").Text);
@@ -40,6 +41,7 @@ namespace VisaViewer.Tests
                 Assert.Equal("C-18", inf.P_CID);
                 Assert.Equal("Petrov", inf.P_OP);
                 Assert.Equal(655, inf.P_FT);
+                Assert.Equal("30 c", Ui.Find<ListView>(cw, "listViewInfo0").Items[10].SubItems[1].Text);
 
                 p = Ui.OpenParams(cw, 0);
                 Assert.Equal("C-18", Ui.Find<TextBox>(p, "TBCable").Text);
