@@ -45,7 +45,6 @@ namespace VisaViewer
             Info inf = info[curOTDR];
             ushort[] x = inf.P_DbData;
             int n = Math.Min(x.Length, ushort.MaxValue);
-            this.TmpData = (ushort[])x.Clone();
             inf.SetEventsMas();
             inf.P_TNKE = 0;
             if (n < 100) return;
@@ -58,6 +57,17 @@ namespace VisaViewer
             if (end == 0) end = n - 1;
             int from = this.FindSpad(0, (ushort)L, (ushort)end);                         // past the launch
             int k = from + W;
+
+            // the peak over the line a·j + b within [p, p + range): returns its reflectance when that passes
+            // P_RT, else 0, with the place where the peak reaches half its height
+            int Peak(double a, double b, int before, int p, int range, out int place)
+            {
+                ushort top = this.FindMin((ushort)p, (ushort)range);
+                double height = (a * top + b) - x[top] / 1000.0;
+                int r = height > 0 ? this.Count_REFAn(before, top) : 0;
+                for (place = p; place < top && (a * place + b) - x[place] / 1000.0 < height / 2; place++) { }
+                return r < -inf.P_RT ? 0 : r;
+            }
 
             // a step or a peak within each pulse along the fibre, measured between the lines fitted on each side:
             // the whole stretch since the last event before it, a window after it
@@ -73,10 +83,8 @@ namespace VisaViewer
                     continue;
                 }
                 double loss = (a2 * i + b2) - (a1 * i + b1);
-                ushort top = this.FindMin((ushort)(i - L), (ushort)(3 * L));
-                double height = (a1 * top + b1) - x[top] / 1000.0;
-                int er = height > 0 ? this.Count_REFAn(lt - 1, top) : 0;
-                bool reflective = er != 0 && er >= -inf.P_RT;
+                int e, er = Peak(a1, b1, lt - 1, i - L, 3 * L, out e);
+                bool reflective = er != 0;
                 if (!reflective && Math.Abs(loss) * 1000 < inf.P_LT)
                 {
                     k += L;
@@ -84,12 +92,9 @@ namespace VisaViewer
                 }
 
                 // the place: where the peak reaches half its height, or the step half its loss (half a pulse on)
-                int e = i - L;
-                if (reflective)
-                    while (e < top && (a1 * e + b1) - x[e] / 1000.0 < height / 2) e++;
-                else
+                if (!reflective)
                 {
-                    while (e < i + 2 * L && (x[e] / 1000.0 - (a1 * e + b1)) * Math.Sign(loss) < Math.Abs(loss) / 2) e++;
+                    for (e = i - L; e < i + 2 * L && (x[e] / 1000.0 - (a1 * e + b1)) * Math.Sign(loss) < Math.Abs(loss) / 2; e++) { }
                     e = Math.Max(lt, e - L / 2);
                 }
                 m[0] = (ushort)lf; m[1] = (ushort)lt; m[2] = (ushort)e; m[3] = (ushort)rf; m[4] = (ushort)rt;
@@ -106,20 +111,14 @@ namespace VisaViewer
             int ef = Math.Min(from, end - 2 * L - W - 1), et = end - 2 * L - 1;
             if (end < n - 1 && this.lsa2(&a1, &b1, &d1, ef, et))
             {
-                ushort top = this.FindMin((ushort)(et + 1), (ushort)(end - et - 1));
-                double height = (a1 * top + b1) - x[top] / 1000.0;
-                int er = height > 0 ? this.Count_REFAn(et - 1, top) : 0;
+                int e, er = Peak(a1, b1, et - 1, et + 1, end - et - 1, out e);
                 double fall = 0;
                 for (int j = end; j < Math.Min(n, end + W); j++) fall += x[j] / 1000.0 - (a1 * j + b1);
                 fall /= Math.Min(n, end + W) - end;
-                if (er == 0 || er < -inf.P_RT) er = 0;
                 if (er != 0 || fall * 1000 >= inf.P_ET)
                 {
-                    int e = et + 1;
-                    if (er != 0)
-                        while (e < top && (a1 * e + b1) - x[e] / 1000.0 < height / 2) e++;
-                    else
-                        while (e < end && Math.Abs(x[e] / 1000.0 - (a1 * e + b1)) < inf.P_ET / 2000.0) e++;
+                    if (er == 0)
+                        for (e = et + 1; e < end && Math.Abs(x[e] / 1000.0 - (a1 * e + b1)) < inf.P_ET / 2000.0; e++) { }
                     m[0] = (ushort)ef; m[1] = (ushort)et; m[2] = (ushort)e; m[3] = (ushort)end; m[4] = (ushort)Math.Min(n - 1, end + W);
                     this.SetEND((ushort)e, (short)Math.Round(d1 * 1000), 0, m, er);
                 }
