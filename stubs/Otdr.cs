@@ -124,7 +124,7 @@ namespace VisaViewer
         public OtdrTrace Measure(byte wl, byte range, byte pulse, byte average, Action step)
         {
             Fibre f = ReadFibre();
-            short[] wls = WaveLengths();
+            short[] wls = new List<short>(f.Attenuation.Keys).ToArray();
             OtdrTrace t = new OtdrTrace
             {
                 DS = (int)Math.Round(1e14 / Freq[range]), GI = GroupIndex, PulseNs = PulseNs[pulse],
@@ -165,14 +165,15 @@ namespace VisaViewer
             // set by the pulse (a longer one reaches further)
             int steps = Steps(average);
             double sigma = Math.Pow(10, -(20 + 5 * Math.Log10(t.PulseNs / 10.0)) / 5);
-            double[] sum = new double[n];
+            double[] sum = new double[n], power = new double[n];
+            for (int i = 0; i < n; i++)     // no light back past the end but for the end's reflection
+                power[i] = i * spacingKm < f.LengthKm || level[i] < raw[i] - 0.001 ? Math.Pow(10, -level[i] / 5) : 0;
             for (int k = 0; k < steps; k++)
             {
                 for (int i = 0; i < n; i++)
                 {
-                    double power = i * spacingKm < f.LengthKm || level[i] < raw[i] - 0.001 ? Math.Pow(10, -level[i] / 5) : 0;
                     double g = Math.Sqrt(-2 * Math.Log(1 - random.NextDouble())) * Math.Cos(2 * Math.PI * random.NextDouble());
-                    sum[i] += power + sigma * g;
+                    sum[i] += power[i] + sigma * g;
                 }
                 if (step != null) step();
             }
