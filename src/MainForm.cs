@@ -101,8 +101,10 @@ namespace VisaViewer
         }
 
         // the new trace idx becomes the current one, and its Close tab closes it
-        private void ShowTrace(ChildWindow cw, short idx, float maxDb)
+        private void ShowTrace(ChildWindow cw, short idx)
         {
+            float maxDb = 0;
+            foreach (ushort v in ((Info)cw.GetInfo(idx)).P_DbData) maxDb = Math.Max(maxDb, v / 1000f);
             cw.SetDbMinMax(0, (float)Math.Ceiling(maxDb + 1), idx);
             for (short j = 0; j < 10; j++)
                 if (j != idx && cw.GetInfo(j) != null) ((RadioButton)cw.GetReperButton(j)).Checked = false;
@@ -153,9 +155,7 @@ namespace VisaViewer
             short idx = cw.CreateSorObject(inf.P_FileName, false, true);
             cw.CopyInfo(inf, idx);
             cw.FillInfoWnd(inf.P_FileName, idx);
-            float max = 0;
-            foreach (ushort v in inf.P_DbData) max = Math.Max(max, v / 1000f);
-            ShowTrace(cw, idx, max);
+            ShowTrace(cw, idx);
         }
 
         private void Print()
@@ -236,9 +236,7 @@ namespace VisaViewer
             m.P_TNKE = 0;                                       // the events of the measurement before go
             cw.FillInfoWnd(name, idx);
             cw.wasMeasured = true;
-            float max = 0;
-            foreach (ushort v in t.Data) max = Math.Max(max, v / 1000f);
-            ShowTrace(cw, idx, max);
+            ShowTrace(cw, idx);
         }
 
         /// <summary>Keeps each measurement as an ordinary trace and lets the device go.</summary>
