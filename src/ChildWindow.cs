@@ -1683,6 +1683,7 @@ namespace VisaViewer
             this.Table1.Size = new System.Drawing.Size(146, 108);
             this.Table1.TabIndex = 3;
             this.Table1.CellParsing += new System.Windows.Forms.DataGridViewCellParsingEventHandler(this.Table1_CellParsing);
+            this.Table1.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(this.Table1_CellEndEdit);
             // 
             // CEvent
             // 
@@ -4295,6 +4296,13 @@ namespace VisaViewer
             {
                 info[curOTDR].P_evCMT[e.RowIndex] = Convert.ToString(e.Value);
             }
+        }
+
+        // Mono's grid commits an edit without CellParsing: the comment is stored when the edit ends too
+        private void Table1_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.ColumnIndex == 5 && e.RowIndex < info[curOTDR].P_evCMT.Length)
+                info[curOTDR].P_evCMT[e.RowIndex] = Convert.ToString(Table1.Rows[e.RowIndex].Cells[5].Value);
         }
 
         private void ChangeCurOTDR(byte i,bool pRedraw)

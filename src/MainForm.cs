@@ -233,6 +233,7 @@ namespace VisaViewer
             m.P_ET = 3000;
             m.P_FileName = name;
             m.P_Show = true;
+            m.SetEventsMas();                                   // the events of the measurement before go
             m.P_TNKE = 0;                                       // the events of the measurement before go
             cw.FillInfoWnd(name, idx);
             cw.wasMeasured = true;

@@ -193,6 +193,8 @@ namespace VisaViewer
             }
             if (!gen || !sup || !fxd || !data)
                 throw new InvalidDataException("a block the trace needs is missing");
+            if (info.P_EPT == null)
+                info.SetEventsMas();                // no KeyEvents block: no events, and room for the first
         }
     }
 }

@@ -37,8 +37,10 @@ namespace VisaViewer.Tests
                 Assert.Equal(-35, Cell(t, 1, 4), 3);
                 Assert.Equal("event 2", t.Rows[1].Cells[5].Value);
 
-                DataGridViewCellParsingEventArgs edit = new DataGridViewCellParsingEventArgs(1, 5, "spliced 2026", typeof(string), new DataGridViewCellStyle());
-                Ui.Raise(t, "CellParsing", edit);
+                t.CurrentCell = t.Rows[1].Cells[5];                  // the comment typed into the cell
+                Assert.True(t.BeginEdit(true));
+                t.EditingControl.Text = "spliced 2026";
+                t.EndEdit();
                 Assert.Equal("spliced 2026", inf.P_evCMT[1]);
 
                 Button delete = Ui.Find<Button>(cw, "bDelete");
@@ -103,6 +105,32 @@ namespace VisaViewer.Tests
                 Assert.Equal("2P", Ui.Status(cw, "LRegim").Text);
                 Assert.Equal(3, t.Rows.Count);
                 Assert.True(((Button)cw.GetAddButton()).Visible);
+            });
+        }
+
+        [Fact]
+        public void AddEventOnATraceWithoutEventsAndOnAMeasurement()
+        {
+            Ui.Run(() =>
+            {
+                Sor s = Sor.Line();
+                s.KeyEvents = false;
+                MainForm main = Ui.Start(s.Write("bare.sor"));
+                ChildWindow cw = (ChildWindow)main.ActiveMdiChild;
+                main.Item("mtable").PerformClick();
+                main.Item("mconnect").PerformClick();
+                foreach (short idx in new short[] { 0, 9 })
+                {
+                    if (idx == 9) main.Item("mmeasure").PerformClick();
+                    Info inf = (Info)cw.GetInfo(idx);
+                    Assert.Equal(0, inf.P_TNKE);
+                    Ui.Place(cw, 100, 700);
+                    ((Button)cw.GetAddButton()).PerformClick();
+                    ((Button)cw.GetOKButton()).PerformClick();
+                    Assert.Equal(1, inf.P_TNKE);
+                    Assert.InRange(Places(inf)[0], 697, 703);
+                    Assert.Equal(1, Ui.Find<DataGridView>(cw, "Table1").Rows.Count);
+                }
             });
         }
 

@@ -132,6 +132,7 @@ namespace VisaViewer.Tests
         public ushort LT = 200, RT = 40000, ET = 3000, AT = 30;
         public string Cable = "C-17", FibreId = "F-3", Operator = "Ivanov", Comment = "made by a test", CDF = "BC", TT = "ST";
         public List<Tuple<int, short, int, string>> Events = new List<Tuple<int, short, int, string>>();  // sample, loss, reflectance, code
+        public bool KeyEvents = true;
 
         public const double MetresPerSample = 299792458.0 * 2000000 / (1e9 * 146800);
 
@@ -200,7 +201,7 @@ namespace VisaViewer.Tests
                 w.Write((int)((long)Data.Length * DS / 10000)); w.Write(0); w.Write(0); w.Write((ushort)0); w.Write((short)1000); w.Write((ushort)0);
                 w.Write(LT); w.Write(RT); w.Write(ET); w.Write(Encoding.ASCII.GetBytes(TT)); w.Write(0); w.Write(0); w.Write(0); w.Write(0);
             })));
-            blocks.Add(Tuple.Create("KeyEvents", Block("KeyEvents", w =>
+            if (KeyEvents) blocks.Add(Tuple.Create("KeyEvents", Block("KeyEvents", w =>
             {
                 w.Write((short)Events.Count);
                 for (int i = 0; i < Events.Count; i++)
