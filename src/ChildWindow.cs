@@ -3535,6 +3535,7 @@ namespace VisaViewer
                             if (firstX != 0) kfX = (float)hScrollBar1.Maximum / (float)firstX;
                             else kfX = 0;
                             hScrollBar1.Value = firstX;
+                            RedrawGraph(false);
                         }
                     #endregion
                     break;
@@ -3573,6 +3574,7 @@ namespace VisaViewer
                         if (firstX != 0) kfX = (float)hScrollBar1.Maximum / (float)firstX;
                         else kfX = 0;
                         hScrollBar1.Value = firstX;
+                        RedrawGraph(false);
                     }
                     #endregion
                     break;
@@ -3726,6 +3728,7 @@ namespace VisaViewer
 
                 info[N_OTDRMAX] = null;
                 freeMeasureSpace = true;
+                if (GetFreeInfoIdx() == -1) maxGraphicsReach = true;
 
                 if (curOTDR == N_OTDRMAX) curOTDR = b; // если пришло измерение, когда другая ОТДР - трасса активна, то менять не нужно !!!!!!!!                                                
                 #endregion
@@ -4179,6 +4182,7 @@ namespace VisaViewer
                     Pulse[j].SubItems[1].Text = p.GetPulse();
                     TAverage[j].SubItems[1].Text = p.GetAverageT();
                     n[j].SubItems[1].Text = p.GetGI();
+                    if (j == curOTDR) { ResetCursors(); FillEventTable(); RedrawGraph(false); }   // distances on the new n
                 }
                 if (pWnd == p) pWnd = null;
             };

@@ -779,6 +779,12 @@ namespace VisaViewer
                 {
                     TT = "DT";
                 }
+                decimal v;                          // in the units OpenParamsWindow shows; an empty box keeps the value
+                if (decimal.TryParse(p.GetGI(), out v)) GI = (int)Math.Round(v * 100000);
+                if (decimal.TryParse(p.GetSetLT, out v)) LT = (ushort)Math.Round(v * 1000);
+                if (decimal.TryParse(p.GetSetRT, out v)) RT = (ushort)Math.Round(v * 1000);
+                if (decimal.TryParse(p.GetSetET, out v)) ET = (ushort)Math.Round(v * 1000);
+                if (decimal.TryParse(p.GetSetBC, out v)) BC = (short)Math.Round(v * 10);
                 if (InfoMeasure)
                 {
                     NWL = p.GetWaveIndex();

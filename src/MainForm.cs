@@ -112,6 +112,7 @@ namespace VisaViewer
             tabs.SelectedIndexChanged -= CloseTrace;
             tabs.SelectedIndexChanged += CloseTrace;
             cw.SetCurOTDR(idx);
+            cw.Filtered = ((Info)cw.GetInfo(idx)).P_FTRD;
             cw.ResetCursors();
             cw.Show();
             cw.RedrawGraph(false);
@@ -212,6 +213,7 @@ namespace VisaViewer
             OtdrTrace t = device.Measure((byte)m.P_NWL, m.P_RaI, m.P_PuI, m.P_TAI, () => cw.SetProgressBar(false, 0));
             m.CreateDataMas(t.Data.Length);
             m.CopyDbData(t.Data, t.Data.Length, 0);
+            cw.SetProgressBar(false, 0);                        // the last step: the data has arrived
             m.P_NW = t.WaveLength;
             m.P_PWU = t.PulseNs;
             m.P_DS = t.DS;

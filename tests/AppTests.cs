@@ -37,10 +37,19 @@ namespace VisaViewer.Tests
                 Ui.Find<TextBox>(p, "TBCable").Text = "C-18";
                 Ui.Find<TextBox>(p, "TBOperator").Text = "Petrov";
                 Ui.Find<ComboBox>(p, "CBVoloknoType").SelectedIndex = 3;
+                Ui.Find<MaskedTextBox>(p, "MTBN").Text = "1.5";
+                p.GetSetLT = "0.5";
+                p.GetSetBC = "";
+                Ui.Place(cw, 100, 1000);
+                Assert.StartsWith("4.1 km", Ui.Status(cw, "LCursorB").Text);
                 Ui.Find<Button>(p, "BOk").PerformClick();
                 Assert.Equal("C-18", inf.P_CID);
                 Assert.Equal("Petrov", inf.P_OP);
                 Assert.Equal(655, inf.P_FT);
+                Assert.Equal(150000, inf.P_GI);
+                Assert.Equal(500, inf.P_LT);
+                Assert.Equal(800, inf.P_BC);
+                Assert.StartsWith("4.0 km", Ui.Status(cw, "LCursorB").Text);   // 1000 samples on the new n
                 Assert.Equal("30 c", Ui.Find<ListView>(cw, "listViewInfo0").Items[10].SubItems[1].Text);
 
                 p = Ui.OpenParams(cw, 0);

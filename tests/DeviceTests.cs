@@ -37,7 +37,7 @@ namespace VisaViewer.Tests
                 Assert.Equal("Measurement", cw.Text);
                 Assert.Equal(1310, m.P_NW);
                 ToolStripProgressBar progress = (ToolStripProgressBar)Ui.Find<StatusStrip>(cw, "StatusPanel").Items["ProgressBar"];
-                Assert.Equal(progress.Maximum - 1, progress.Value);
+                Assert.Equal(progress.Maximum, progress.Value);
                 // range 1 km at 480 MHz: 0.4255 m a sample; the fibre ends at 1.5 km, past the range
                 Assert.Equal(2351, m.P_DbData.Length);
 
@@ -80,6 +80,21 @@ namespace VisaViewer.Tests
                 Assert.Equal(tabs.TabPages[1].Controls[0].Width, m.MapData.Length);
                 tabs.SelectedIndex = 2;
                 Assert.Empty(main.MdiChildren);
+            });
+        }
+
+        [Fact]
+        public void AMeasurementKeptAsTheNinthTraceFillsTheWindow()
+        {
+            Ui.Run(() =>
+            {
+                string f = Sor.Line().Write("t.sor");
+                MainForm main = Ui.Start(Enumerable.Repeat(f, 8).ToArray());
+                main.Item("mconnect").PerformClick();
+                main.Item("mmeasure").PerformClick();
+                main.Item("mdisconnect").PerformClick();
+                main.OpenFile(f);
+                Assert.Equal(2, main.MdiChildren.Length);
             });
         }
 

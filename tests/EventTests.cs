@@ -214,6 +214,10 @@ namespace VisaViewer.Tests
                 double middle = (mean(710, 750) + mean(650, 690)) / 2;
                 Assert.InRange(Enumerable.Range(680, 40).First(i => inf.P_DbData[i] - 1.43 * i > middle), 697, 703);
 
+                main.OpenFile(s.Write("noisy2.sor"));               // a new current trace is filtered the first time
+                main.Item("mfilter").PerformClick();
+                Assert.True(((Info)cw.GetInfo(1)).P_FTRD);
+                ((RadioButton)cw.GetReperButton(0)).PerformClick();
                 main.Item("mfilter").PerformClick();
                 Assert.False(cw.Filtered);
                 Assert.Equal(raw, inf.P_DbData);

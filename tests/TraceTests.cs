@@ -273,13 +273,13 @@ namespace VisaViewer.Tests
                 Assert.True(h.Visible);
                 Assert.Equal(2f * (g.Width - 30) / 3000, cw.GetCurOTDRDec(), 4);
 
+                Point[] before = (Point[])inf.XYData.Clone();
+                Ui.Raise(cw, "KeyDown", new KeyEventArgs(Keys.Right));   // the view moves one column on
+                Assert.Equal(1, h.Value);
+                Assert.Equal(before.Skip(1), inf.XYData.Take(before.Length - 1));
                 h.Value = 100;
                 Ui.Raise(h, "Scroll", new ScrollEventArgs(ScrollEventType.ThumbPosition, 100));
                 Assert.Equal(100, (int)Ui.Field(cw, "firstX"));
-                Point second = inf.XYData[1];
-                Ui.Raise(cw, "KeyDown", new KeyEventArgs(Keys.Right));   // the view moves one column on
-                Assert.Equal(101, h.Value);
-                Assert.Equal(second, inf.XYData[0]);
                 main.Item("mzoomout").PerformClick();
                 Assert.Equal(1, cw.kosX);
 
