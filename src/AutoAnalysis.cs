@@ -36,7 +36,9 @@ namespace VisaViewer
         /// <summary>
         /// Finds the events of the trace info[curOTDR] afresh: the splices and the reflections along the fibre
         /// and its end. The trace's own thresholds decide what is an event: P_LT (loss), P_RT (reflectance)
-        /// and P_ET (end), in thousandths of a dB.
+        /// and P_ET (end), in thousandths of a dB. A step is measured between the line fitted on the stretch
+        /// before it and a parallel line through a window after it, both clear of the pulse, and the windows
+        /// are long enough for the noise of the trace.
         /// </summary>
         public unsafe void Analysis(Info[] info, byte curOTDR)
         {
@@ -52,66 +54,111 @@ namespace VisaViewer
             float a1, b1, d1, a2, b2, d2;
             ushort* m = stackalloc ushort[5];
             int L = Math.Max(3, Math.Min(n / 20, (int)(inf.P_PWU * 100000L / inf.P_DS)));  // the pulse in samples
-            int W = Math.Max(3 * L, 30);                                                   // the fitting window
+            int G = 2 * L + 2;                                                             // an event's own samples
             int end = this.FindRazbrIdx();                                                 // where the noise begins
             if (end == 0) end = n - 1;
             int from = this.FindSpad(0, (ushort)L, (ushort)end);                         // past the launch
-            int k = from + W;
+            int limit = end - 2 * L - 1;                                                   // the end's own stretch
+            double least = Math.Max(1, (int)inf.P_LT) / 1000.0;                            // P_LT in dB
 
-            // the peak over the line a·j + b within [p, p + range): returns its reflectance when that passes
-            // P_RT, else 0, with the place where the peak reaches half its height
-            int Peak(double a, double b, int before, int p, int range, out int place)
+            // the noise of a sample before the end, where it is largest, from the median step between neighbours.
+            // A window of V samples after an event, against the line of 4V samples before it, measures the event
+            // to a sixth of P_LT or better; a window W after an event spans three pulses at least, and the stretch
+            // from an event to the next is S samples at least
+            int sf = Math.Max(from, limit - 256), ns = Math.Max(0, limit - 1 - sf);
+            int[] steps = new int[ns];
+            for (int j = 0; j < ns; j++) steps[j] = Math.Abs(x[sf + j + 1] - x[sf + j]);
+            Array.Sort(steps);
+            double sigma = ns > 0 ? 1.05 * steps[ns / 2] / 1000.0 : 0;
+            int V = (int)Math.Ceiling(128 * sigma * sigma / (least * least)), W = Math.Max(Math.Max(3 * L, 30), V), S = Math.Max(W, 4 * V);
+            double deep = Math.Max(5 * sigma, least / 2);                                  // a peak stands out of the noise
+
+            // how far the samples [f, t) lie above the line a·j + b, on average
+            double Above(double a, double b, int f, int t)
+            {
+                double s = 0;
+                for (int j = f; j < t; j++) s += x[j] / 1000.0 - (a * j + b);
+                return s / (t - f);
+            }
+
+            // where the trace in [f, t) passes the level above the line a·j + b: the place with the largest sum of
+            // (distance above the line - level) from there to t, the level's sign taken
+            int Pass(double a, double b, double level, int f, int t)
+            {
+                double sum = 0, best = double.MinValue;
+                int place = f;
+                for (int j = t - 1; j >= f; j--)
+                {
+                    sum += Math.Sign(level) * (x[j] / 1000.0 - (a * j + b) - level);
+                    if (sum > best) { best = sum; place = j; }
+                }
+                return place;
+            }
+
+            // the deepest sample under the line a·j + b within [p, p + range): its depth, the place where the peak
+            // reaches half that depth (back from the top), and its reflectance from the sample before, 0 below P_RT
+            double Peak(double a, double b, int before, int p, int range, out int place, out int r)
             {
                 ushort top = this.FindMin((ushort)p, (ushort)range);
                 double height = (a * top + b) - x[top] / 1000.0;
-                int r = height > 0 ? this.Count_REFAn(before, top) : 0;
-                for (place = p; place < top && (a * place + b) - x[place] / 1000.0 < height / 2; place++) { }
-                return r < -inf.P_RT ? 0 : r;
+                r = height > 0 ? this.Count_REFAn(before, top) : 0;
+                if (r < -inf.P_RT) r = 0;
+                for (place = top; place > p && (a * (place - 1) + b) - x[place - 1] / 1000.0 >= height / 2; place--) { }
+                return height;
             }
 
-            // a step or a peak within each pulse along the fibre, measured between the lines fitted on each side:
-            // the whole stretch since the last event before it, a window after it
-            while (k + 5 * L + W + 3 < end)
+            // a window of W samples past a gap of G samples after k, against the line of the stretch before k:
+            // the first one that lies off that line by half of P_LT holds an event; the windows after it stop
+            // where the end's own stretch begins
+            int k = from + S;
+            while (k + G + W < limit)
             {
-                ushort i = this.FindMaxDelta((ushort)k, (ushort)L, (ushort)L);
-                int lf = from, lt = i - 1, rf = i + 2 * L + 2, rt = rf + W;
-                if (rt >= end - 2 * L - 1) break;                                          // the end comes next
-                if ((Module1.abs(x[i] - x[i + L]) * 2 < inf.P_LT && this.AnalysPoint3(i, L) < 300) ||
-                    !this.lsa2(&a1, &b1, &d1, lf, lt) || !this.lsa2(&a2, &b2, &d2, rf, rt))
+                if (!this.lsa2(&a1, &b1, &d1, Math.Max(from, k - 8 * W), k) || Math.Abs(Above(a1, b1, k + G, k + G + W)) < least / 2)
+                {
+                    k++;
+                    continue;
+                }
+                // a peak, deep under the line and under the level after it; else a step, which begins as far
+                // before the place where it has a quarter of its size as that lies before the one of half its size
+                int e, er, q = Math.Min(k + G + W + L, limit - 4);
+                double h = Peak(a1, b1, k - 1, k, 2 * G + W, out e, out er);
+                bool peak = h > deep && e + G + 4 < limit && h + Above(a1, b1, e + G, Math.Min(limit, e + G + W)) > deep;
+                if (!peak)
+                {
+                    double size = Above(a1, b1, q, Math.Min(limit, q + W));
+                    e = Math.Max(k, 2 * Pass(a1, b1, size / 4, k, q) - Pass(a1, b1, size / 2, k, q));
+                }
+                int lt = e - 1, rf = e + G, rt = Math.Min(limit, rf + W);
+                if (rt - rf < 4) break;                                                    // the end comes next
+                if (!this.lsa2(&a1, &b1, &d1, from, lt) || !this.lsa2(&a2, &b2, &d2, rf, rt))
                 {
                     k += L;
                     continue;
                 }
-                double loss = (a2 * i + b2) - (a1 * i + b1);
-                int e, er = Peak(a1, b1, lt - 1, i - L, 3 * L, out e);
-                bool reflective = er != 0;
-                if (!reflective && Math.Abs(loss) * 1000 < inf.P_LT)
+                double c = (rf + rt - 1) / 2.0, loss = (a2 * c + b2) - (a1 * c + b1);
+                bool reflective = peak && er != 0;
+                if (!reflective && Math.Abs(loss) < least)
                 {
-                    k += L;
+                    if (peak) { from = rf; k = from + S; }                                     // past the small peak
+                    else k += L;
                     continue;
                 }
-
-                // the place: where the peak reaches half its height, or the step half its loss (half a pulse on)
-                if (!reflective)
-                {
-                    for (e = i - L; e < i + 2 * L && (x[e] / 1000.0 - (a1 * e + b1)) * Math.Sign(loss) < Math.Abs(loss) / 2; e++) { }
-                    e = Math.Max(lt, e - L / 2);
-                }
-                m[0] = (ushort)lf; m[1] = (ushort)lt; m[2] = (ushort)e; m[3] = (ushort)rf; m[4] = (ushort)rt;
+                m[0] = (ushort)from; m[1] = (ushort)lt; m[2] = (ushort)e; m[3] = (ushort)rf; m[4] = (ushort)rt;
                 if (reflective)
                     this.SetRef((ushort)e, (short)Math.Round(d1 * 1000), (short)Math.Round(loss * 1000), m, er);
                 else
                     this.SetSvarka((ushort)e, (short)Math.Round(d1 * 1000), (short)Math.Round(loss * 1000), m);
-                from = e + L + 2;
-                k = from + W;
+                from = rf;
+                k = from + S;
             }
 
             // the end: the trace falls from the line of the last stretch into the noise by P_ET at least,
             // or ends in a reflection
             int ef = Math.Min(from, end - 2 * L - W - 1), et = end - 2 * L - 1;
-            if (end < n - 1 && this.lsa2(&a1, &b1, &d1, ef, et))
+            if (end < n - 1 && ef >= 0 && this.lsa2(&a1, &b1, &d1, ef, et))
             {
-                int e, er = Peak(a1, b1, et - 1, et + 1, end - et - 1, out e);
+                int e, er;
+                Peak(a1, b1, et - 1, et + 1, end - et - 1, out e, out er);
                 double fall = 0;
                 for (int j = end; j < Math.Min(n, end + W); j++) fall += x[j] / 1000.0 - (a1 * j + b1);
                 fall /= Math.Min(n, end + W) - end;

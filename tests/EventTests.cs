@@ -161,6 +161,39 @@ namespace VisaViewer.Tests
         }
 
         [Fact]
+        public void J9_AnalysisHoldsOnNoisyTraces()
+        {
+            Ui.Run(() =>
+            {
+                // 20 km at 0.22 dB/km: a 0.4 dB splice at sample 1224, a 0.4 dB connector with a 6 dB peak of four
+                // samples at 2938, the end at 4896; noise of 0.02 dB at the launch, five times that at the end
+                MainForm main = Ui.Start();
+                for (int seed = 1; seed <= 3; seed++)
+                {
+                    Sor s = Sor.Line();
+                    s.Events.Clear();
+                    s.Data = Sor.Fibre(6000, 0.22 * Sor.MetresPerSample / 1000, 0, 4896,
+                        new double[] { 1224, 0.4, 0, 0 }, new double[] { 2938, 0.4, 6, 4 }, new double[] { 4896, 0, 8, 4 });
+                    Random r = new Random(seed);
+                    for (int i = 0; i < 4896; i++)
+                        s.Data[i] = (ushort)Math.Round(s.Data[i] + 20 * (1 + 4.0 * i / 4896) *
+                            Math.Sqrt(-2 * Math.Log(1 - r.NextDouble())) * Math.Cos(2 * Math.PI * r.NextDouble()));
+                    main.OpenFile(s.Write("noisy.sor"));
+                    main.Item("manalysis").PerformClick();
+                    Info inf = (Info)((ChildWindow)main.ActiveMdiChild).GetInfo((short)(seed - 1));
+
+                    int[] at = Places(inf);                        // 50 m are 12 samples
+                    Assert.Equal(new[] { "0F", "0F", "1E" }, inf.P_EC.Take(inf.P_TNKE).Select(c => c.Substring(0, 2)));
+                    Assert.InRange(at[0], 1212, 1236);
+                    Assert.InRange(at[1], 2926, 2950);
+                    Assert.InRange(at[2], 4884, 4908);
+                    Assert.InRange(inf.P_EL[0], 300, 500);
+                    Assert.InRange(inf.P_EL[1], 300, 500);
+                }
+            });
+        }
+
+        [Fact]
         public void AnalysisFollowsTheTracesThresholds()
         {
             Ui.Run(() =>
