@@ -154,7 +154,7 @@ namespace VisaViewer
 
             // the end: the trace falls from the line of the last stretch into the noise by P_ET at least,
             // or ends in a reflection
-            int ef = Math.Min(from, end - 2 * L - W - 1), et = end - 2 * L - 1;
+            int et = limit, ef = Math.Min(from, et - W);
             if (end < n - 1 && ef >= 0 && this.lsa2(&a1, &b1, &d1, ef, et))
             {
                 int e, er;

@@ -236,7 +236,7 @@ namespace VisaViewer
             m.P_FileName = name;
             m.P_Show = true;
             m.SetEventsMas();                                   // the events of the measurement before go
-            m.P_TNKE = 0;                                       // the events of the measurement before go
+            m.P_TNKE = 0;
             cw.FillInfoWnd(name, idx);
             cw.wasMeasured = true;
             ShowTrace(cw, idx);
