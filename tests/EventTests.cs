@@ -176,8 +176,7 @@ namespace VisaViewer.Tests
                         new double[] { 1224, 0.4, 0, 0 }, new double[] { 2938, 0.4, 6, 4 }, new double[] { 4896, 0, 8, 4 });
                     Random r = new Random(seed);
                     for (int i = 0; i < 4896; i++)
-                        s.Data[i] = (ushort)Math.Round(s.Data[i] + 20 * (1 + 4.0 * i / 4896) *
-                            Math.Sqrt(-2 * Math.Log(1 - r.NextDouble())) * Math.Cos(2 * Math.PI * r.NextDouble()));
+                        s.Data[i] = (ushort)Math.Round(s.Data[i] + 20 * (1 + 4.0 * i / 4896) * Sor.Gauss(r));
                     main.OpenFile(s.Write("noisy.sor"));
                     main.Item("manalysis").PerformClick();
                     Info inf = (Info)((ChildWindow)main.ActiveMdiChild).GetInfo((short)(seed - 1));

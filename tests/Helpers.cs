@@ -154,10 +154,16 @@ namespace VisaViewer.Tests
                     if (i >= e[0] && i < e[0] + e[3]) { level -= e[2]; peak = true; }
                 }
                 bool floor = i >= end && end > 0 && !peak;
-                double g = Math.Sqrt(-2 * Math.Log(1 - random.NextDouble())) * Math.Cos(2 * Math.PI * random.NextDouble());
+                double g = Gauss(random);
                 data[i] = (ushort)Math.Max(0, Math.Round((floor ? 40 + (3 * sigma + 1) * g : level + sigma * g) * 1000));
             }
             return data;
+        }
+
+        /// <summary>A normal random number of mean 0 and deviation 1.</summary>
+        public static double Gauss(Random random)
+        {
+            return Math.Sqrt(-2 * Math.Log(1 - random.NextDouble())) * Math.Cos(2 * Math.PI * random.NextDouble());
         }
 
         /// <summary>
