@@ -336,7 +336,7 @@ namespace VisaViewer
         {
             double slope = 0.0;
             double intercept = 0.0;
-            float sumXX = 0f;
+            double sumXX = 0.0;
             double sumY = 0.0;
             double sumXY = 0.0;
             double sumX = 0.0;
@@ -348,9 +348,9 @@ namespace VisaViewer
                 sumY = sumY + y;
                 sumX = sumX + x;
                 sumXY = sumXY + (y * x);
-                sumXX = (float) (((double) sumXX) + ((double) (float) (x * x)));
+                sumXX = sumXX + (((double) x) * x);
             }
-            double det = (((double) count) * ((double) sumXX)) - (sumX * sumX);
+            double det = (((double) count) * sumXX) - (sumX * sumX);
             // When det is zero (for example kl of 1), slope and intercept stay 0, so each residual
             // is just the scaled sample.
             if (det == 0.0)
@@ -381,7 +381,7 @@ namespace VisaViewer
         [return: MarshalAs(UnmanagedType.U1)]
         private unsafe bool lsa2(float* A, float* B, float* A_db, int p1, int p2)
         {
-            float sumXX = 0f;
+            double sumXX = 0.0;
             double sumY = 0.0;
             double sumXY = 0.0;
             double sumX = 0.0;
@@ -404,9 +404,9 @@ namespace VisaViewer
                 sumY = sumY + y;
                 sumX = sumX + x;
                 sumXY = sumXY + (y * x);
-                sumXX = (float) (((double) sumXX) + ((double) (float) (x * x)));
+                sumXX = sumXX + (((double) x) * x);
             }
-            double det = (((double) count) * ((double) sumXX)) - (sumX * sumX);
+            double det = (((double) count) * sumXX) - (sumX * sumX);
             if (det == 0.0)
             {
                 return false;

@@ -500,7 +500,7 @@ namespace VisaViewer
             double y_sum;
             double xy_sum;
             double N, x, temp;
-            float p_sum = 0;
+            double p_sum = 0;
             bool ret;
 
             y_sum = 0; m_sum = 0; xy_sum = 0;
@@ -524,7 +524,7 @@ namespace VisaViewer
                     y_sum += N;
                     m_sum += x;
                     xy_sum += N * x;
-                    p_sum = (float)(p_sum + (double)Convert.ToSingle(i) * info[curOTDR].GetSetDec * ((double)Convert.ToSingle(i) * info[curOTDR].GetSetDec));
+                    p_sum = p_sum + x * x;
                 }
 
                 temp = Convert.ToDouble(count) * Convert.ToDouble(p_sum) - m_sum * m_sum;
@@ -4496,7 +4496,7 @@ namespace VisaViewer
             double xy_sum;
             double N;
             bool ret;
-            float p_sum = 0;
+            double p_sum = 0;
             N = 0;
             xy_sum = 0; m_sum=0; y_sum=0;
             n = (uint)Math.Abs(p1 - p2);
@@ -4515,7 +4515,7 @@ namespace VisaViewer
                     y_sum += N;
                     m_sum += (double)i;// x
                     xy_sum += N * (double)i;
-                    p_sum += i * i;
+                    p_sum += (double)i * i;
                 }
 
                 double temp = (double)n * p_sum - (m_sum * m_sum);

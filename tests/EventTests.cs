@@ -157,6 +157,19 @@ namespace VisaViewer.Tests
                 Assert.InRange(inf.P_ER[1], -33000, -32000);
                 Assert.InRange(inf.P_ER[2], -37500, -36500);
                 Assert.InRange(inf.P_ACI[0], 330, 370);
+
+                // 0.41 m a sample: a splice past sample 46340, where the square of an index no longer fits an int
+                s.DS = 200000;
+                s.Data = Sor.Fibre(50000, 0.35 * Sor.MetresPerSample / 10000, 0.01, 49000,
+                    new double[] { 47000, 0.4, 0, 0 }, new double[] { 49000, 0, 10, 100 });
+                main.OpenFile(s.Write("long.sor"));
+                main.Item("manalysis").PerformClick();
+                inf = (Info)cw.GetInfo(1);
+                at = Places(inf);
+                Assert.Equal(2, at.Length);
+                Assert.InRange(at[0], 46990, 47010);
+                Assert.InRange(inf.P_EL[0], 350, 450);
+                Assert.InRange(inf.P_ACI[1], 330, 370);
             });
         }
 

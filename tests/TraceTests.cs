@@ -255,6 +255,17 @@ namespace VisaViewer.Tests
                 Assert.True(cw.GetSetCursorLL < cw.GetSetCursorLR && cw.GetSetCursorLR < cw.GetSetCursorM);
                 Assert.True(cw.GetSetCursorM < cw.GetSetCursorRL && cw.GetSetCursorRL < cw.GetSetCursorRR);
                 Near(result, 0.46, 0.54);
+
+                // a long trace zoomed in: the columns are far from 0, and their squares summed in a float drowned the line
+                Sor l = Sor.Line();
+                l.DS = 200000;
+                l.Data = Sor.Fibre(50000, 0.35 * Sor.MetresPerSample / 10000, 0, 0);
+                main.OpenFile(l.Write("long.sor"));
+                main.Item("mlsa").PerformClick();
+                Ui.Place(cw, 45000, 46000);
+                for (int i = 0; i < 6; i++) main.Item("mzoomin").PerformClick();
+                Ui.Place(cw, (int)(70 / cw.GetCurOTDRDec()), (int)(270 / cw.GetCurOTDRDec()));
+                Near(result, 0.34, 0.36);
             });
         }
 
