@@ -4406,8 +4406,9 @@ namespace VisaViewer
                 for (a = 1; a < 50; a++)
                 {
                     if((double)temp + (float)a>=info[curOTDR].P_DbData.Length)break;
-                     if (info[curOTDR].P_DbData[(int)((double)temp + (float)a)] >= max)
+                     if (info[curOTDR].P_DbData[(int)((double)temp + (float)a)] <= max)   // the peak: the smallest sample, the highest point drawn
                      {
+                         max = info[curOTDR].P_DbData[(int)((double)temp + (float)a)];
                          maxi = a; 
                      }
                 }

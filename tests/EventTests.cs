@@ -97,6 +97,10 @@ namespace VisaViewer.Tests
                 Ui.Find<Button>(cw, "bEventType").PerformClick();
                 Assert.Equal("1F9999", inf.P_EC[0]);
                 Assert.NotEqual(0, inf.P_ER[0]);
+                Ui.Raise(g, "MouseDown", Ui.Mouse(cw.GetSetCursorM, 50));   // moved onto the connector: its peak's -32.6 dB
+                Ui.Raise(g, "MouseMove", Ui.Mouse(Ui.Column(cw, 1496), 50));
+                Ui.Raise(g, "MouseUp", Ui.Mouse(Ui.Column(cw, 1496), 50));
+                Assert.InRange(inf.P_ER[0], -33000, -32000);
                 Ui.WhenShown<EventTypeSelect>(f => { Ui.Find<RadioButton>(f, "rBNon").Checked = true; Ui.Find<Button>(f, "bCancel").PerformClick(); });
                 Ui.Find<Button>(cw, "bEventType").PerformClick();
                 Assert.Equal("1F9999", inf.P_EC[0]);
