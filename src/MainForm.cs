@@ -278,10 +278,10 @@ namespace VisaViewer
             Say(str.GetString(device != null && device.UpdateSoftware(file) ? "rsoft_ok" : "rsoft_no"));
         }
 
-        /// <summary>Writes the number of the setup window to the device as its serial number.</summary>
+        /// <summary>Writes the number of the setup window, when all its six digits are filled in, to the device as its serial number.</summary>
         public void WriteNumber()
         {
-            Say(str.GetString(device != null && device.WriteNumber(setup.GetNumber()) ? "rnumber_ok" : "rnumber_no"));
+            Say(str.GetString(device != null && setup.maskedTextNumber.MaskCompleted && device.WriteNumber(setup.GetNumber()) ? "rnumber_ok" : "rnumber_no"));
         }
 
         public SetupFactory SetupWindow

@@ -137,6 +137,8 @@ namespace VisaViewer
 				else
 				{
 					ChangeSoft.Enabled=true;
+					Number.Enabled=false;
+					maskedTextNumber.Enabled=false;
 				}
 			}
 		}

@@ -129,6 +129,9 @@ namespace VisaViewer.Tests
                 setup.maskedTextNumber.Text = "004711";
                 setup.Number.PerformClick();
                 Assert.Equal("The serial number is written.", said);
+                setup.maskedTextNumber.Text = "";                   // a number not filled in is not written
+                setup.Number.PerformClick();
+                Assert.Equal("The device did not take the number.", said);
                 main.Item("mmeasure").PerformClick();
                 Assert.Equal("004711", ((Info)((ChildWindow)main.ActiveMdiChild).GetInfoClassMeasure()).P_OTDR);
 
