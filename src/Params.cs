@@ -513,18 +513,21 @@ namespace VisaViewer
             // 
             resources.ApplyResources(CBAverageT, "CBAverageT");
             CBAverageT.FormattingEnabled = true;
+            CBAverageT.DropDownStyle = ComboBoxStyle.DropDownList;
             CBAverageT.Name = "CBAverageT";
             // 
             // CBPulse
             // 
             resources.ApplyResources(CBPulse, "CBPulse");
             CBPulse.FormattingEnabled = true;
+            CBPulse.DropDownStyle = ComboBoxStyle.DropDownList;
             CBPulse.Name = "CBPulse";
             // 
             // CBRange
             // 
             resources.ApplyResources(CBRange, "CBRange");
             CBRange.FormattingEnabled = true;
+            CBRange.DropDownStyle = ComboBoxStyle.DropDownList;
             CBRange.Name = "CBRange";
             CBRange.SelectionChangeCommitted += CBRange_SelectionChangeCommitted;
             // 
@@ -532,6 +535,7 @@ namespace VisaViewer
             // 
             resources.ApplyResources(CBWaveLength, "CBWaveLength");
             CBWaveLength.FormattingEnabled = true;
+            CBWaveLength.DropDownStyle = ComboBoxStyle.DropDownList;
             CBWaveLength.Name = "CBWaveLength";
             CBWaveLength.SelectedIndexChanged += CBWaveLength_SelectedIndexChanged;
             // 
