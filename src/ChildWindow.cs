@@ -4264,21 +4264,27 @@ namespace VisaViewer
 
                         int[] t1 = info[curOTDR].P_EPT;
                         Array.Resize<int>(ref t1, info[curOTDR].P_EPT.Length - (i - lPos + 1));
+                        info[curOTDR].P_EPT = t1;
 
                         string[] t3 = info[curOTDR].P_EC;
                         Array.Resize<string>(ref t3, info[curOTDR].P_EC.Length - (i - lPos + 1));
+                        info[curOTDR].P_EC = t3;
 
                         short[] t4 = info[curOTDR].P_EL;
                         Array.Resize<short>(ref t4, info[curOTDR].P_EL.Length - (i - lPos + 1));
+                        info[curOTDR].P_EL = t4;
 
                         int[] t5 = info[curOTDR].P_ER;
                         Array.Resize<int>(ref t5, info[curOTDR].P_ER.Length - (i - lPos + 1));
+                        info[curOTDR].P_ER = t5;
 
                         short[] t6 = info[curOTDR].P_ACI;
                         Array.Resize<short>(ref t6, info[curOTDR].P_ACI.Length - (i - lPos + 1));
+                        info[curOTDR].P_ACI = t6;
 
                         string[] t7 = info[curOTDR].P_evCMT;
                         Array.Resize<string>(ref t7, info[curOTDR].P_evCMT.Length - (i - lPos + 1));
+                        info[curOTDR].P_evCMT = t7;
 
                         info[curOTDR].P_TNKE = (short)(info[curOTDR].P_TNKE - (i - lPos + 1));
                 }

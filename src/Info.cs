@@ -698,11 +698,11 @@ namespace VisaViewer
                 }
                 if (TAverage.SubItems.Count == 2)
                 {
-                    Pulse.SubItems.RemoveAt(1);
+                    TAverage.SubItems.RemoveAt(1);
                 }
                 if (Pulse.SubItems.Count == 2)
                 {
-                    TAverage.SubItems.RemoveAt(1);
+                    Pulse.SubItems.RemoveAt(1);
                 }
                 if (n.SubItems.Count == 2)
                 {
