@@ -263,6 +263,7 @@ namespace VisaViewer
                 byteBuffer = new byte[Convert.ToInt32(winSettings.Length)];
             
                 winSettings.Read(byteBuffer, 0, Convert.ToInt32(winSettings.Length));    // read the file into bytebuffer
+                winSettings.Close();
 
                 len = 0;
                 pos = (short)Array.FindIndex<byte>(byteBuffer, len, PredicateFindStringEnd);
@@ -294,8 +295,6 @@ namespace VisaViewer
                 pos = (short)(pos + 2);
 
                 S_BC = BitConverter.ToInt16(byteBuffer, pos);
-
-                winSettings.Close();
             }
             else
             {
@@ -359,7 +358,7 @@ namespace VisaViewer
             winSettings.Close();
         }
 
-        //\DESRIPTION           Convert STRING to BYTE ARRAY in ASCII  
+        //\DESRIPTION           Convert STRING to BYTE ARRAY in the encoding that GetSettings reads it with
         private byte[] StringToByteArray(String str)
         {
             byte[] byteBuffer = null;
@@ -372,16 +371,11 @@ namespace VisaViewer
             else
                 if (str[str.Length - 1] != 0)
                 {
-                    byteBuffer = new byte[str.Length + 1];
-                    for (Int32 i = 0; i < str.Length; i++)
-                        byteBuffer[i] = (byte)str[i];
-                    byteBuffer[str.Length] = 0;
+                    byteBuffer = Encoding.Default.GetBytes(str + "\0");
                 }
                 else
                 {
-                    byteBuffer = new byte[str.Length];
-                    for (Int32 i = 0; i < str.Length; i++)
-                        byteBuffer[i] = (byte)str[i];
+                    byteBuffer = Encoding.Default.GetBytes(str);
                 }
             return byteBuffer;
         }
@@ -1235,6 +1229,7 @@ namespace VisaViewer
                     }
                 }
             }
+            if (MyDialog != null) MyDialog.Dispose();
         }
 
         #endregion
@@ -2569,6 +2564,8 @@ namespace VisaViewer
 
                             p = wiX; @as = wiY;
                         }
+                 drawFont2.Dispose();
+                 strFormat2.Dispose();
             }
             #endregion 
 
@@ -3925,7 +3922,7 @@ namespace VisaViewer
             Point cP = new Point(left, top);
             Rectangle rec = new Rectangle(cP, cS);
 
-            g.Clip = new Region(rec);
+            g.SetClip(rec);
 
             SolidBrush px = new SolidBrush(Color.Black);
             Pen redPen2 = new Pen(Color.Black);
@@ -4025,6 +4022,10 @@ namespace VisaViewer
 
             graphBegin = top+2+Convert.ToInt32(drawFont.Height * 1.2);
             g.DrawLine(bp, left, graphBegin, r, graphBegin);
+            px.Dispose();
+            redPen2.Dispose();
+            bp.Dispose();
+            drawFont.Dispose();
             #endregion
             #endregion
             #endregion

@@ -1965,8 +1965,8 @@ namespace VisaViewer
             if (p.ShowDialog() == DialogResult.OK)
             {
                 labelColor.BackColor = p.Color;
-                p.Dispose();
             }
+            p.Dispose();
 
             p = null;
         }
