@@ -9,11 +9,9 @@
  */
 namespace VisaViewer
 {
-    using Microsoft.VisualC;
     using System;
     using System.Reflection;
     using System.Resources;
-    using System.Runtime.InteropServices;
 
     public class AutoAnalysis
     {
@@ -378,7 +376,6 @@ namespace VisaViewer
         /// A and intercept B, then A_db, which is count times A divided by the distance between p1
         /// and p2.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         private unsafe bool lsa2(float* A, float* B, float* A_db, int p1, int p2)
         {
             double sumXX = 0.0;

@@ -6,7 +6,6 @@
  */
 namespace VisaViewer
 {
-    using Microsoft.VisualC;
     using System;
     using System.ComponentModel;
     using System.Drawing;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Diagnostics;
 using System.Windows.Forms;
-using System.Windows;
-using Microsoft;
 
 namespace VisaViewer
 {

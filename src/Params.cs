@@ -1060,7 +1060,7 @@ namespace VisaViewer
                 components.Dispose();
         }
 
-        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool b)
+        protected override void Dispose(bool b)
         {            
             
             if(b == true)
