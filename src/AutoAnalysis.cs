@@ -10,15 +10,13 @@
 namespace VisaViewer
 {
     using System;
-    using System.Reflection;
-    using System.Resources;
 
     public class AutoAnalysis
     {
         /// <summary>
-        /// Scale constant, used only in lsa2's index-to-distance conversion.
+        /// The speed of light in m/s as a float, used only in lsa2's index-to-distance conversion.
         /// </summary>
-        private static float _C_ = 299792460f;
+        private static float SpeedOfLight = 299792460f;
 
         /// <summary>
         /// Every helper reads and writes only info[curOTDR], so curOTDR must select a valid entry
@@ -408,14 +406,14 @@ namespace VisaViewer
             {
                 return false;
             }
-            *(A) = (float) (((count * sumXY) - (sumX * sumY)) / det);
-            *(B) = (float) ((sumY - (*(A) * sumX)) / count);
+            *A = (float) (((count * sumXY) - (sumX * sumY)) / det);
+            *B = (float) ((sumY - (*A * sumX)) / count);
             // Both endpoints use the same conversion, and only their absolute difference is used,
             // so the order of p1 and p2 does not change A_db. For example, count 100, A 0.0002 and
             // a distance difference of 2 give 0.01.
-            float dist2 = (float) ((((double) (float) this.info[this.curOTDR].P_DS) * ((double) _C_)) * ((float) p2) / (9.99999995904E+11 * ((float) this.info[this.curOTDR].P_GI)));
-            float dist1 = (float) ((((double) (float) this.info[this.curOTDR].P_DS) * ((double) _C_)) * ((float) p1) / (9.99999995904E+11 * ((float) this.info[this.curOTDR].P_GI)));
-            *(A_db) = (float) ((((double) (float) (double) count) * ((double) *(A))) / Module1.abs((float) (((double) dist2) - ((double) dist1))));
+            float dist2 = (float) ((((double) (float) this.info[this.curOTDR].P_DS) * ((double) SpeedOfLight)) * ((float) p2) / (9.99999995904E+11 * ((float) this.info[this.curOTDR].P_GI)));
+            float dist1 = (float) ((((double) (float) this.info[this.curOTDR].P_DS) * ((double) SpeedOfLight)) * ((float) p1) / (9.99999995904E+11 * ((float) this.info[this.curOTDR].P_GI)));
+            *A_db = (float) ((((double) (float) count) * ((double) *A)) / Module1.abs((float) (((double) dist2) - ((double) dist1))));
             return true;
         }
 
@@ -426,19 +424,16 @@ namespace VisaViewer
         /// </summary>
         private int Count_REFAn(int p1, int p2)
         {
-            ResourceManager manager = null;
-            manager = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
-            float num2 = Module1.abs((float) (((-((float) this.info[this.curOTDR].P_DbData[p1]) / 1000.0) + (((float) this.info[this.curOTDR].P_DbData[p2]) / 1000.0)) * 0.200000003f));
+            float step = Module1.abs((float) (((-((float) this.info[this.curOTDR].P_DbData[p1]) / 1000.0) + (((float) this.info[this.curOTDR].P_DbData[p2]) / 1000.0)) * 0.2f));
             // A zero step makes this zero, so it returns 0 before log10 is called on a
             // non-positive value.
-            if ((Module1.pow(10f, num2) - 1.0) <= 0.0)
+            if ((Module1.pow(10f, step) - 1.0) <= 0.0)
             {
                 return 0;
             }
-            float num3 = (float) (10.0 * Module1.log10((float) (Module1.pow(10f, num2) - 1.0)));
-            float num4 = (float) ((-((float) this.info[this.curOTDR].P_BC) / 10.0) + (10.0 * Module1.log10((float) this.info[this.curOTDR].P_PWU)));
-            int num = (int) (1000.0 * Math.Round(((double) num3) + ((double) num4), 3));
-            return num;
+            float stepLevel = (float) (10.0 * Module1.log10((float) (Module1.pow(10f, step) - 1.0)));
+            float backscatter = (float) ((-((float) this.info[this.curOTDR].P_BC) / 10.0) + (10.0 * Module1.log10((float) this.info[this.curOTDR].P_PWU)));
+            return (int) (1000.0 * Math.Round(((double) stepLevel) + ((double) backscatter), 3));
         }
 
         /// <summary>
@@ -450,13 +445,13 @@ namespace VisaViewer
         /// </summary>
         private unsafe sbyte SvarkaOrReflect(ushort* k, ushort fp, ushort l)
         {
-            ushort minIdx = (ushort) (*(k) + fp + l);
+            ushort minIdx = (ushort) (*k + fp + l);
             ushort maxIdx = minIdx;
-            ushort minVal = this.info[this.curOTDR].P_DbData[*(k) + fp + l];
+            ushort minVal = this.info[this.curOTDR].P_DbData[*k + fp + l];
             ushort maxVal = minVal;
-            ushort before = this.info[this.curOTDR].P_DbData[*(k) + fp - 4];
-            ushort after = this.info[this.curOTDR].P_DbData[*(k) + fp + (l * 2)];
-            for (ushort i = (ushort) (*(k) + fp + l); i < (*(k) + fp + (l * 2)); i++)
+            ushort before = this.info[this.curOTDR].P_DbData[*k + fp - 4];
+            ushort after = this.info[this.curOTDR].P_DbData[*k + fp + (l * 2)];
+            for (ushort i = (ushort) (*k + fp + l); i < (*k + fp + (l * 2)); i++)
             {
                 ushort newMin = Math.Min(minVal, this.info[this.curOTDR].P_DbData[i]);
                 ushort newMax = Math.Max(maxVal, this.info[this.curOTDR].P_DbData[i]);
@@ -472,7 +467,7 @@ namespace VisaViewer
                     maxIdx = i;
                 }
             }
-            for (ushort i = (ushort) (*(k) + fp + (l * 2)); i < (*(k) + fp + (l * 2) + 7); i++)
+            for (ushort i = (ushort) (*k + fp + (l * 2)); i < (*k + fp + (l * 2) + 7); i++)
             {
                 after = Math.Max(after, this.info[this.curOTDR].P_DbData[i]);
             }
@@ -490,23 +485,23 @@ namespace VisaViewer
         /// </summary>
         private unsafe void SetEND(ushort t, short aci, short el, ushort* m, int er)
         {
-            short num = this.info[this.curOTDR].P_TNKE;
-            this.info[this.curOTDR].P_TNKE = (short) (num + 1);
+            short index = this.info[this.curOTDR].P_TNKE;
+            this.info[this.curOTDR].P_TNKE = (short) (index + 1);
             this.info[this.curOTDR].IncrementEventMas();
             // Position is t scaled by P_DS/10000 and rounded by Convert.ToInt32. For example,
             // t=500 with P_DS=20000 gives 1000.
-            this.info[this.curOTDR].P_EPT[num] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
-            this.info[this.curOTDR].P_ACI[num] = aci;
-            this.info[this.curOTDR].P_EL[num] = el;
-            this.info[this.curOTDR].P_ER[num] = er;
-            this.info[this.curOTDR].P_LMT[num] = "2P";
-            this.info[this.curOTDR].P_ML1[num] = Convert.ToInt32((float) (Convert.ToSingle(m[0] * this.info[this.curOTDR].P_DS) / 10000.0));
-            this.info[this.curOTDR].P_ML2[num] = Convert.ToInt32((float) (Convert.ToSingle(m[1] * this.info[this.curOTDR].P_DS) / 10000.0));
-            this.info[this.curOTDR].P_ML3[num] = Convert.ToInt32((float) (Convert.ToSingle(m[2] * this.info[this.curOTDR].P_DS) / 10000.0));
-            this.info[this.curOTDR].P_ML4[num] = Convert.ToInt32((float) (Convert.ToSingle(m[3] * this.info[this.curOTDR].P_DS) / 10000.0));
-            this.info[this.curOTDR].P_ML5[num] = Convert.ToInt32((float) (Convert.ToSingle(m[4] * this.info[this.curOTDR].P_DS) / 10000.0));
-            this.info[this.curOTDR].P_EC[num] = "1E9999";
-            this.info[this.curOTDR].P_evCMT[num] = " ";
+            this.info[this.curOTDR].P_EPT[index] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ACI[index] = aci;
+            this.info[this.curOTDR].P_EL[index] = el;
+            this.info[this.curOTDR].P_ER[index] = er;
+            this.info[this.curOTDR].P_LMT[index] = "2P";
+            this.info[this.curOTDR].P_ML1[index] = Convert.ToInt32((float) (Convert.ToSingle(m[0] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ML2[index] = Convert.ToInt32((float) (Convert.ToSingle(m[1] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ML3[index] = Convert.ToInt32((float) (Convert.ToSingle(m[2] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ML4[index] = Convert.ToInt32((float) (Convert.ToSingle(m[3] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ML5[index] = Convert.ToInt32((float) (Convert.ToSingle(m[4] * this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_EC[index] = "1E9999";
+            this.info[this.curOTDR].P_evCMT[index] = " ";
         }
 
         /// <summary>
@@ -515,21 +510,21 @@ namespace VisaViewer
         /// </summary>
         private unsafe void SetRef(ushort t, short aci, short el, ushort* m, int er)
         {
-            short num = this.info[this.curOTDR].P_TNKE;
-            this.info[this.curOTDR].P_TNKE = (short) (num + 1);
+            short index = this.info[this.curOTDR].P_TNKE;
+            this.info[this.curOTDR].P_TNKE = (short) (index + 1);
             this.info[this.curOTDR].IncrementEventMas();
-            this.info[this.curOTDR].P_EPT[num] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
-            this.info[this.curOTDR].P_ACI[num] = aci;
-            this.info[this.curOTDR].P_EL[num] = el;
-            this.info[this.curOTDR].P_ER[num] = er;
-            this.info[this.curOTDR].P_LMT[num] = "LS";
-            this.info[this.curOTDR].P_ML1[num] = m[0];
-            this.info[this.curOTDR].P_ML2[num] = m[1];
-            this.info[this.curOTDR].P_ML3[num] = m[2];
-            this.info[this.curOTDR].P_ML4[num] = m[3];
-            this.info[this.curOTDR].P_ML5[num] = m[4];
-            this.info[this.curOTDR].P_EC[num] = "1F9999";
-            this.info[this.curOTDR].P_evCMT[num] = " ";
+            this.info[this.curOTDR].P_EPT[index] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ACI[index] = aci;
+            this.info[this.curOTDR].P_EL[index] = el;
+            this.info[this.curOTDR].P_ER[index] = er;
+            this.info[this.curOTDR].P_LMT[index] = "LS";
+            this.info[this.curOTDR].P_ML1[index] = m[0];
+            this.info[this.curOTDR].P_ML2[index] = m[1];
+            this.info[this.curOTDR].P_ML3[index] = m[2];
+            this.info[this.curOTDR].P_ML4[index] = m[3];
+            this.info[this.curOTDR].P_ML5[index] = m[4];
+            this.info[this.curOTDR].P_EC[index] = "1F9999";
+            this.info[this.curOTDR].P_evCMT[index] = " ";
         }
 
         /// <summary>
@@ -538,21 +533,21 @@ namespace VisaViewer
         /// </summary>
         private unsafe void SetSvarka(ushort t, short aci, short el, ushort* m)
         {
-            short num = this.info[this.curOTDR].P_TNKE;
-            this.info[this.curOTDR].P_TNKE = (short) (num + 1);
+            short index = this.info[this.curOTDR].P_TNKE;
+            this.info[this.curOTDR].P_TNKE = (short) (index + 1);
             this.info[this.curOTDR].IncrementEventMas();
-            this.info[this.curOTDR].P_EPT[num] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
-            this.info[this.curOTDR].P_ACI[num] = aci;
-            this.info[this.curOTDR].P_EL[num] = el;
-            this.info[this.curOTDR].P_ER[num] = 0;
-            this.info[this.curOTDR].P_LMT[num] = "LS";
-            this.info[this.curOTDR].P_ML1[num] = m[0];
-            this.info[this.curOTDR].P_ML2[num] = m[1];
-            this.info[this.curOTDR].P_ML3[num] = m[2];
-            this.info[this.curOTDR].P_ML4[num] = m[3];
-            this.info[this.curOTDR].P_ML5[num] = m[4];
-            this.info[this.curOTDR].P_EC[num] = "0F9999";
-            this.info[this.curOTDR].P_evCMT[num] = " ";
+            this.info[this.curOTDR].P_EPT[index] = Convert.ToInt32(Convert.ToDouble(t) * (Convert.ToDouble(this.info[this.curOTDR].P_DS) / 10000.0));
+            this.info[this.curOTDR].P_ACI[index] = aci;
+            this.info[this.curOTDR].P_EL[index] = el;
+            this.info[this.curOTDR].P_ER[index] = 0;
+            this.info[this.curOTDR].P_LMT[index] = "LS";
+            this.info[this.curOTDR].P_ML1[index] = m[0];
+            this.info[this.curOTDR].P_ML2[index] = m[1];
+            this.info[this.curOTDR].P_ML3[index] = m[2];
+            this.info[this.curOTDR].P_ML4[index] = m[3];
+            this.info[this.curOTDR].P_ML5[index] = m[4];
+            this.info[this.curOTDR].P_EC[index] = "0F9999";
+            this.info[this.curOTDR].P_evCMT[index] = " ";
         }
     }
 }
