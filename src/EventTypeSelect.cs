@@ -60,15 +60,11 @@ namespace VisaViewer
         /// <summary>
         /// Disposes components when it has been set; called only from Dispose(true).
         /// </summary>
-        private void iat()
+        private void DisposeComponents()
         {
             if (this.components != null)
             {
-                IDisposable obj2 = this.components;
-                if (obj2 != null)
-                {
-                    obj2.Dispose();
-                }
+                this.components.Dispose();
             }
         }
 
@@ -81,58 +77,46 @@ namespace VisaViewer
             this.rBNon = new RadioButton();
             this.grBox1.SuspendLayout();
             base.SuspendLayout();
-            Point point = new Point(34, 160);
-            this.bOK.Location = new Point(point.X + 0, point.Y + 0);
+            this.bOK.Location = new Point(34, 160);
             this.bOK.Name = "bOK";
-            Size size = new Size(0x4b, 0x17);
-            this.bOK.Size = new Size(size.Width + 0, size.Height + 0);
+            this.bOK.Size = new Size(75, 23);
             this.bOK.TabIndex = 0;
             this.bOK.Text = "OK";
             this.bOK.UseVisualStyleBackColor = true;
             this.bOK.Click += new EventHandler(this.bOK_Click);
-            point = new Point(0xae, 160);
-            this.bCancel.Location = new Point(point.X + 0, point.Y + 0);
+            this.bCancel.Location = new Point(174, 160);
             this.bCancel.Name = "bCancel";
-            size = new Size(0x4b, 0x17);
-            this.bCancel.Size = new Size(size.Width + 0, size.Height + 0);
+            this.bCancel.Size = new Size(75, 23);
             this.bCancel.TabIndex = 1;
             this.bCancel.Text = "Cancel";
             this.bCancel.UseVisualStyleBackColor = true;
             this.bCancel.Click += new EventHandler(this.bCancel_Click);
             this.grBox1.Controls.Add(this.rBRef);
             this.grBox1.Controls.Add(this.rBNon);
-            point = new Point(0x22, 0x17);
-            this.grBox1.Location = new Point(point.X + 0, point.Y + 0);
+            this.grBox1.Location = new Point(34, 23);
             this.grBox1.Name = "grBox1";
-            size = new Size(0xd7, 0x68);
-            this.grBox1.Size = new Size(size.Width + 0, size.Height + 0);
+            this.grBox1.Size = new Size(215, 104);
             this.grBox1.TabIndex = 2;
             this.grBox1.TabStop = false;
             this.grBox1.Text = "Event Type";
             this.rBRef.AutoSize = true;
-            point = new Point(0x16, 0x39);
-            this.rBRef.Location = new Point(point.X + 0, point.Y + 0);
+            this.rBRef.Location = new Point(22, 57);
             this.rBRef.Name = "rBRef";
-            size = new Size(0x67, 0x11);
-            this.rBRef.Size = new Size(size.Width + 0, size.Height + 0);
+            this.rBRef.Size = new Size(103, 17);
             this.rBRef.TabIndex = 1;
             this.rBRef.Text = "Reflective event";
             this.rBRef.UseVisualStyleBackColor = true;
             this.rBNon.AutoSize = true;
-            point = new Point(0x17, 0x15);
-            this.rBNon.Location = new Point(point.X + 0, point.Y + 0);
+            this.rBNon.Location = new Point(23, 21);
             this.rBNon.Name = "rBNon";
-            size = new Size(0x79, 0x11);
-            this.rBNon.Size = new Size(size.Width + 0, size.Height + 0);
+            this.rBNon.Size = new Size(121, 17);
             this.rBNon.TabIndex = 0;
             this.rBNon.TabStop = true;
             this.rBNon.Text = "Non-reflective event";
             this.rBNon.UseVisualStyleBackColor = true;
-            SizeF ef = new SizeF(6f, 13f);
-            base.AutoScaleDimensions = ef;
+            base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            size = new Size(0x11c, 0xd8);
-            base.ClientSize = size;
+            base.ClientSize = new Size(284, 216);
             base.Controls.Add(this.grBox1);
             base.Controls.Add(this.bCancel);
             base.Controls.Add(this.bOK);
@@ -148,13 +132,13 @@ namespace VisaViewer
         /// On true, the return inside try skips the final line, but the finally block still calls
         /// base.Dispose(true), so the base is disposed once either way.
         /// </summary>
-        protected override void Dispose(bool b)
+        protected override void Dispose(bool disposing)
         {
-            if (b)
+            if (disposing)
             {
                 try
                 {
-                    this.iat();
+                    this.DisposeComponents();
                     return;
                 }
                 finally
