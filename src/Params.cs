@@ -119,10 +119,8 @@ namespace VisaViewer
       
         void InitializeComponent()
         {
-            ComponentResourceManager resources = null;
+            ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Params));
             object[] cBVoloknoTypeItems = null;
-            cBVoloknoTypeItems = null;
-            resources = new System.ComponentModel.ComponentResourceManager(typeof(Params));
             tabControlParams = new System.Windows.Forms.TabControl();
             GeneralInformation = new System.Windows.Forms.TabPage();
             TBOperator = new System.Windows.Forms.TextBox();
@@ -735,8 +733,7 @@ namespace VisaViewer
 
         public byte GetButtonPressed()
         {
-            byte ret = ButtonPressed;
-            return (ret);            
+            return ButtonPressed;
         }
 
         void BEscape_Click(object sender, EventArgs e)
@@ -877,120 +874,88 @@ namespace VisaViewer
         int index;
 
         public int GetI() {
-            int ret;
-            ret = index;
-            return (ret);
+            return index;
         }
         
         string UnicodeToASCII(string str)
         {
-            string convertedStr;
-            Encoding encASCII = null;
-            Encoding encUnicode = null;
-            encUnicode = null;
-            byte[] unicodeBytes;
-            byte[] asciiBytes = null;
-            unicodeBytes = null;
-            convertedStr = null;
+            Encoding encASCII = Encoding.Default;
+            Encoding encUnicode = Encoding.Unicode;
 
-            encASCII = Encoding.Default;
-            encUnicode = Encoding.Unicode;
-
-            asciiBytes = encUnicode.GetBytes(str);
-            unicodeBytes = Encoding.Convert(encUnicode, encASCII, asciiBytes);
-            convertedStr = encASCII.GetString(unicodeBytes);
+            byte[] unicodeBytes = encUnicode.GetBytes(str);
+            byte[] asciiBytes = Encoding.Convert(encUnicode, encASCII, unicodeBytes);
+            string convertedStr = encASCII.GetString(asciiBytes);
             System.Diagnostics.Debug.WriteLine("String" + convertedStr);
-            string ret = convertedStr;
-            return ret;
+            return convertedStr;
         }
         
         public string GetTBCable()
         {
-            string ret = UnicodeToASCII(TBCable.Text);
-            return (ret);
+            return UnicodeToASCII(TBCable.Text);
         }
 
         public string GetTBVolokno()
         {
-            string ret = UnicodeToASCII(TBVolokno.Text);
-            return (ret);
+            return UnicodeToASCII(TBVolokno.Text);
         }
 
         public int GetCBVoloknoType()
         {
-            int ret = CBVoloknoType.SelectedIndex;
-            return (ret);
+            return CBVoloknoType.SelectedIndex;
         }
 
         public string GetTBBeginLine()
         {
-            string ret = UnicodeToASCII(TBBeginLine.Text);
-            return (ret);
+            return UnicodeToASCII(TBBeginLine.Text);
         }
 
         public string GetTBEndLine()
         {
-            string ret = UnicodeToASCII(TBEndLine.Text);
-            return (ret);
+            return UnicodeToASCII(TBEndLine.Text);
         }
 
         public string GetTBOperator()
         {
-            string ret = UnicodeToASCII(TBOperator.Text);
-            return (ret);
+            return UnicodeToASCII(TBOperator.Text);
         }
 
         public string GetTBComment()
         {
-            string ret = UnicodeToASCII(TBComment.Text);
-            return (ret);
+            return UnicodeToASCII(TBComment.Text);
         }
         
         public int GetCBIf()
         {
-            int ret = CBIf.SelectedIndex;
-            return (ret);
+            return CBIf.SelectedIndex;
         }
 
         public int GetCBOtdrType()
         {
-            int ret = CBOtdrType.SelectedIndex;
-            return (ret);
+            return CBOtdrType.SelectedIndex;
         }
         
         public string GetWave()
         {
-            string ret;
-            ret = CBWaveLength.GetItemText(CBWaveLength.SelectedItem);
-            return (ret);
+            return CBWaveLength.GetItemText(CBWaveLength.SelectedItem);
         }
 
         public string GetRange() {
-            string ret;
-            ret = CBRange.GetItemText(CBRange.SelectedItem);
-            return (ret);
+            return CBRange.GetItemText(CBRange.SelectedItem);
         }
 
         public string GetPulse()
         {
-            string ret;
-            ret = CBPulse.GetItemText(CBPulse.SelectedItem);
-            return (ret);
+            return CBPulse.GetItemText(CBPulse.SelectedItem);
         }
 
         public string GetAverageT()
         {
-            string ret;
-            ret = CBAverageT.GetItemText(CBAverageT.SelectedItem);
-            return (ret);
+            return CBAverageT.GetItemText(CBAverageT.SelectedItem);
         }
 
         public string GetGI()
         {
-            string ret;
-            ret = MTBN.Text;
-            
-            return (ret);
+            return MTBN.Text;
         }
 
         void CBWaveLength_SelectedIndexChanged(object sender, EventArgs e)
@@ -1009,22 +974,16 @@ namespace VisaViewer
         }
 
         public byte GetRangeIndex() {
-            byte ret;
-            ret = Convert.ToByte(CBRange.SelectedIndex);
-            return (ret);
+            return Convert.ToByte(CBRange.SelectedIndex);
         }
 
         public byte GetAvTIndex()
         {
-            byte ret;
-            ret = Convert.ToByte(CBAverageT.SelectedIndex);
-            return (ret);
+            return Convert.ToByte(CBAverageT.SelectedIndex);
         }
 
         public byte GetWaveIndex() {
-            byte ret;
-            ret = Convert.ToByte(CBWaveLength.SelectedIndex);
-            return (ret);
+            return Convert.ToByte(CBWaveLength.SelectedIndex);
         }
 
         public string GetSetLT
@@ -1055,17 +1014,17 @@ namespace VisaViewer
             get { return maskedTextBox5.Text; }
             set { maskedTextBox5.Text = value; }
         }
-        void iar() {
+        void DisposeComponents() {
             if(components != null)
                 components.Dispose();
         }
 
-        protected override void Dispose(bool b)
+        protected override void Dispose(bool disposing)
         {            
             
-            if(b == true)
+            if(disposing == true)
             {
-                try { iar(); } finally{ base.Dispose(true); }
+                try { DisposeComponents(); } finally{ base.Dispose(true); }
             }
             else
             {
