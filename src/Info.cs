@@ -158,8 +158,8 @@ namespace VisaViewer
         public Info(string PFileName,bool measure)
         {
             this.MeasureInfo = measure;
-            string[] a1 = { "Имя файла",PFileName};
-            this.FileName = new ListViewItem(a1, -1);
+            string[] fileNameTexts = { "Имя файла",PFileName};
+            this.FileName = new ListViewItem(fileNameTexts, -1);
 
             this.Data = new ListViewItem("Дата");
             this.Device = new ListViewItem("Производитель");
@@ -258,12 +258,12 @@ namespace VisaViewer
             //        
             // listViewInfo
             //      
-            ColumnHeader[] a2 = { this.columnHeader1, this.columnHeader2 };
-            this.listViewInfo.Columns.AddRange(a2);
+            ColumnHeader[] columns = { this.columnHeader1, this.columnHeader2 };
+            this.listViewInfo.Columns.AddRange(columns);
             this.listViewInfo.Dock = DockStyle.Fill;
             this.listViewInfo.GridLines = true;
             this.listViewInfo.BringToFront();
-            ListViewItem[] a3 = {this.FileName, 
+            ListViewItem[] items = {this.FileName, 
                 this.Data,
                 this.Device,
                 this.MainModule,
@@ -276,7 +276,7 @@ namespace VisaViewer
 				this.TAverage,
 				this.NAverage,
 				this.n};
-            this.listViewInfo.Items.AddRange(a3);
+            this.listViewInfo.Items.AddRange(items);
             this.listViewInfo.Location = new Point(3, 23);
             this.listViewInfo.Name = "listViewInfo";
             this.listViewInfo.Size = new Size(257, 300);
@@ -329,7 +329,7 @@ namespace VisaViewer
 
         }
 
-        void ias()
+        void TraceDisposal()
         {
             Debug.WriteLine("Destructor INFO");
         }
@@ -362,7 +362,6 @@ namespace VisaViewer
         {
             if (MapData != null)
             {
-                MapData = null;
                 MapData = null;
             }
             MapData = new Point[numpts];
@@ -414,8 +413,6 @@ namespace VisaViewer
                 if (XYData != null)
                 {
                     XYData = null;
-                    XYData = null;
-                    PtData = null;
                     PtData = null;
                 }
                 XYData = new Point[numpts];
@@ -542,7 +539,6 @@ namespace VisaViewer
             {
                 if (XYData != null)
                 {
-                    XYData = null;
                     XYData = null;
                 }
                 XYData = new Point[numpts];
@@ -682,8 +678,7 @@ namespace VisaViewer
 
         public void Params_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
-            Params p = null;
-            p =(Params)sender;
+            Params p = (Params)sender;
             if (p.GetButtonPressed() == 1)
             {
                 if (Range.SubItems.Count == 2)
@@ -851,7 +846,7 @@ namespace VisaViewer
             Data.SubItems.Add(leadTime.ToShortDateString() + " / " + leadTime.ToShortTimeString());
             gid = (decimal)(GI);
             
-            wv = (decimal)(AR * 0.00001 * 2.99792458e8) / (gid);
+            wv = (decimal)(AR * 0.00001 * Module1.cpn) / (gid);
             wv = Decimal.Round(wv, 1);
             Range.SubItems.Add(Convert.ToString(wv) + " м");
             MainModule.SubItems.Add(MFID);
@@ -962,11 +957,9 @@ namespace VisaViewer
             if (DbData != null)
             {
                 DbData = null;
-                DbData = null;
             }
             if (DefData != null)
             {
-                DefData = null;
                 DefData = null;
             }
             DbData = new ushort[j];
@@ -1956,8 +1949,7 @@ namespace VisaViewer
         }
         private void labelColor_Click(object sender, System.EventArgs e)
         {
-            ColorDialog p = null;
-            p = new ColorDialog();
+            ColorDialog p = new ColorDialog();
 
             p.Color = labelColor.BackColor;
             if (p.ShowDialog() == DialogResult.OK)
@@ -1965,59 +1957,57 @@ namespace VisaViewer
                 labelColor.BackColor = p.Color;
             }
             p.Dispose();
-
-            p = null;
         }
 
         public void SetEventsMas()
         {
             if (EPT != null)
             {
-                EPT = null; EPT = null;
+                EPT = null;
             }
             if (ACI != null)
             {
-                ACI = null; ACI = null;
+                ACI = null;
             }
             if (EL != null)
             {
-                EL = null; EL = null;
+                EL = null;
             }
             if (ER != null)
             {
-                ER = null; ER = null;
+                ER = null;
             }
             if (EC != null)
             {
-                EC = null; EC = null;
+                EC = null;
             }
             if (LMT != null)
             {
-                LMT = null; LMT = null;
+                LMT = null;
             }
             if (ML1 != null)
             {
-                ML1 = null; ML1 = null;
+                ML1 = null;
             }
             if (ML2 != null)
             {
-                ML2 = null; ML2 = null;
+                ML2 = null;
             }
             if (ML3 != null)
             {
-                ML3 = null; ML3 = null;
+                ML3 = null;
             }
             if (ML4 != null)
             {
-                ML4 = null; ML4 = null;
+                ML4 = null;
             }
             if (ML5 != null)
             {
-                ML5 = null; ML5 = null;
+                ML5 = null;
             }
             if (evCMT != null)
             {
-                evCMT = null; evCMT = null;
+                evCMT = null;
             }
             
             ACI = new short[1];
@@ -2099,13 +2089,13 @@ namespace VisaViewer
         	Array.Copy(DefData, DbData, DefData.Length);
         }
         
-        protected override void Dispose(bool b)
+        protected override void Dispose(bool disposing)
         {
-            if (b)
+            if (disposing)
             {
                 try
                 {
-                    this.ias();
+                    this.TraceDisposal();
                 }
                 finally
                 {
