@@ -232,7 +232,7 @@ namespace VisaViewer
             gColorArray[6] = Color.Magenta;
             gColorArray[7] = Color.Cyan;
             gColorArray[8] = Color.Pink;
-            gColorArray[9] = Color.Black;
+            gColorArray[N_OTDRMAX] = Color.Black;
         }
 
         //\DESRIPTION           Get sertain settings from some file
@@ -390,8 +390,7 @@ namespace VisaViewer
         //\DESRIPTION           Change the language of controls on current window (set by PARAMETR Form change lang)
         public void ChangeLang()
         {
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
 
             // if ChilWindow is Graph window
             for (byte i = 0; i < N_OTDRMAX + 1; i++)
@@ -455,8 +454,7 @@ namespace VisaViewer
             float firstDb, lastDb;
             double deadZone;
 
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
             sum = 0;
 
             left = (ushort)(GetSetCursorA > GetSetCursorB ? GetSetCursorB : GetSetCursorA);
@@ -571,8 +569,7 @@ namespace VisaViewer
         //                      p - TRUE if OTDR-trace becomes current
         public void InfoWndInitialize(int idx, bool p)
         {
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
 
             InfoWnd[idx] = new TabControl();
             FileName[idx] = new ListViewItem(str.GetString("rfile_name"));
@@ -820,7 +817,7 @@ namespace VisaViewer
         {
             float kTemp;
             float mintemp;
-            bool flag = false;
+            bool frameReached = false;
             phscr = false;
             int LBCursor = firstX + GetSetCursorA, RBCursor = firstX + GetSetCursorB;
 
@@ -844,7 +841,7 @@ namespace VisaViewer
                 }
                 else
                 {
-                    if ((float)info[curOTDR].P_DbData.Length / kosX > 10.100000001394939253032207489014f)
+                    if ((float)info[curOTDR].P_DbData.Length / kosX > 10.1f)
                     {
                         mintemp = (float)info[curOTDR].P_DbData.Length / 10;
                         kTemp = (float)mintemp / kosX;
@@ -899,7 +896,7 @@ namespace VisaViewer
                     {
                         kosX = 1;
                         firstX = 0;
-                        flag = true;
+                        frameReached = true;
                     }
                     if (firstX != 0) kfX = (float)hScrollBar1.Maximum / (float)firstX;
                     else kfX = 0;
@@ -912,7 +909,7 @@ namespace VisaViewer
             phscr = false;
             hScrollBar1.Value = firstX;
 
-            return flag;
+            return frameReached;
         }
                              
         //\DESRIPTION           At User's mode this function is used for change scale of OTDR-trace to "k" times BIGGER (for X and for Y)   
@@ -922,7 +919,7 @@ namespace VisaViewer
         {
             int a, t1, addYos;
             int form;
-            bool flag = false;
+            bool frameReached = false;
 
             if (k == true)
             {
@@ -939,7 +936,7 @@ namespace VisaViewer
                     if(a<0) a = 0;
                     addYos = Convert.ToInt32((Convert.ToSingle(info[curOTDR].P_DbData[a]) *
                                           (Convert.ToSingle(GraphP.Height) - N_ADDFORYMAX - N_ADDFORY) /
-                                          (float.Parse("1000", CultureInfo.CurrentCulture) * (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) *
+                                          (1000f * (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) *
                                           kosY) - firstY;
 
                     firstY = firstY * 2 + addYos;
@@ -965,7 +962,7 @@ namespace VisaViewer
                         if(a<0) a = 0;
                         t1 = Convert.ToInt32((Convert.ToSingle(info[curOTDR].P_DbData[a]) *
                                              (Convert.ToSingle(GraphP.Height) - N_ADDFORYMAX - N_ADDFORY) /
-                                             (float.Parse("1000", CultureInfo.CurrentCulture) *
+                                             (1000f *
                                              (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) *
                                               kosY) - firstY;
 
@@ -995,7 +992,7 @@ namespace VisaViewer
                     if(a<0) a = 0;
                     form = Convert.ToInt32((Convert.ToSingle(info[curOTDR].P_DbData[a]) *
                                             (Convert.ToSingle(GraphP.Height) - N_ADDFORYMAX - N_ADDFORY) /
-                                            (float.Parse("1000", CultureInfo.CurrentCulture) * (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) * kosY) - firstY;
+                                            (1000f * (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) * kosY) - firstY;
 
                     firstY = (firstY - form) / 2;
 
@@ -1010,14 +1007,14 @@ namespace VisaViewer
                     kosY = 1;
                     firstY = 0;
                     vScrollBar1.Visible = false;
-                    flag = true;
+                    frameReached = true;
                 }
             }
 
             if (firstY != 0) kfY = (float)((float)vScrollBar1.Maximum / (float)firstY);
             else kfY = 0;
 
-            return flag;
+            return frameReached;
         }
          
         //\DESRIPTION           Function goes just to rescale graph by rectangle, that was made by user   
@@ -1030,11 +1027,11 @@ namespace VisaViewer
             float jk, km, a;
             float kosYTemp;
 
-            XYMouse1.X = (XYMouse1.X < (Int32.Parse("30")) ? Int32.Parse("30") : XYMouse1.X);
-            XYMouse2.X = (XYMouse2.X < (Int32.Parse("30")) ? Int32.Parse("30") : XYMouse2.X);
+            XYMouse1.X = (XYMouse1.X < 30 ? 30 : XYMouse1.X);
+            XYMouse2.X = (XYMouse2.X < 30 ? 30 : XYMouse2.X);
 
-            XYMouse1.Y = (XYMouse1.Y < Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)) ? Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)) : XYMouse1.Y);
-            XYMouse2.Y = (XYMouse2.Y < Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)) ? Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)) : XYMouse2.Y);
+            XYMouse1.Y = (XYMouse1.Y < N_ADDFORYMAX ? N_ADDFORYMAX : XYMouse1.Y);
+            XYMouse2.Y = (XYMouse2.Y < N_ADDFORYMAX ? N_ADDFORYMAX : XYMouse2.Y);
 
             km = kosX;
             jk = kosY;
@@ -1046,10 +1043,10 @@ namespace VisaViewer
                 hs = firstX + XYMouse2.X - 30;
 
             if (XYMouse1.Y < XYMouse2.Y)
-                dY = firstY + XYMouse1.Y - Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture));
+                dY = firstY + XYMouse1.Y - N_ADDFORYMAX;
 
             if (XYMouse1.Y > XYMouse2.Y)
-                dY = firstY + XYMouse2.Y - Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture));
+                dY = firstY + XYMouse2.Y - N_ADDFORYMAX;
 
             distX = Module1.abs(XYMouse1.X - XYMouse2.X);
             height = Module1.abs(XYMouse1.Y - XYMouse2.Y);
@@ -1097,7 +1094,7 @@ namespace VisaViewer
 
                     RedrawGraph(false);
 
-                    if (info[curOTDR].P_DbData.Length / kosX <= 10.100000001394939253032207489014f) //PARAMETR
+                    if (info[curOTDR].P_DbData.Length / kosX <= 10.1f) //PARAMETR
                         XReachMax = true;
 
                     phscr = false;
@@ -1253,7 +1250,7 @@ namespace VisaViewer
         //\DESRIPTION           Close some opened OTDR-trace
         public bool GraphClose()
         {
-            bool flag = true;
+            bool noneLeft = true;
 
             info[curOTDR].Dispose(); info[curOTDR] = null;
 
@@ -1262,15 +1259,15 @@ namespace VisaViewer
             for(int i = 0;i!= N_OTDRMAX + 1;i++)
                 if (i != curOTDR)
                 {
-                    if (info[i] != null) { flag = false; ChangeCurOTDR((byte)i, true); break; }
+                    if (info[i] != null) { noneLeft = false; ChangeCurOTDR((byte)i, true); break; }
                 }
 
-            if (!flag)
+            if (!noneLeft)
                 radioButtonReper[curOTDR].Checked = true;
 
             maxGraphicsReach = false;
 
-            return flag;
+            return noneLeft;
         }
 
        
@@ -2137,8 +2134,7 @@ namespace VisaViewer
                 if (!DrawRectScale)
                 {
                     String d;
-                    ResourceManager str = null;
-                    str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+                    ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
                     float wSize;
 
                     int temp5 = TempCursorX, temp6 = TempCursorY;
@@ -2216,18 +2212,18 @@ namespace VisaViewer
                 if (GetSetCursorB >= 30)
                     g.DrawLine(redDash2, GetSetCursorB, 20, GetSetCursorB, GraphP.Height - N_ADDFORY);
                 int down;
-                if (Module1.abs(GetSetCursorA - GetSetCursorB) > 20) down = Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture));
-                else down = Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)) + 15;
+                if (Module1.abs(GetSetCursorA - GetSetCursorB) > 20) down = N_ADDFORYMAX;
+                else down = N_ADDFORYMAX + 15;
                 if (GetSetCursorA >= 30)
                 {
                     if (GetSetCursorA + 10 < GraphP.Width)
                     {
-                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorA, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture))), new Size(11, 11)));
+                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorA, N_ADDFORYMAX), new Size(11, 11)));
                         g.DrawString("A", drawFont, px, new RectangleF(new PointF(GetSetCursorA + 2, 21), new SizeF(10, 10)));
                     }
                     else
                     {
-                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorA - 10, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture))), new Size(11, 11)));
+                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorA - 10, N_ADDFORYMAX), new Size(11, 11)));
                         g.DrawString("A", drawFont, px, new RectangleF(new PointF(GetSetCursorA - 8, 21), new SizeF(10, 10)));
                     }
                 }
@@ -2248,12 +2244,12 @@ namespace VisaViewer
                 if (regim == 4 && drawLSAline)
                 {
                     int lastPointDb = GraphP.Height - N_ADDFORYMAX - N_ADDFORY;
-                    int LSAP2 = (int)(float.Parse("20", CultureInfo.CurrentCulture) + ((float)lastPointDb *
+                    int LSAP2 = (int)(N_ADDFORYMAX + ((float)lastPointDb *
                                       ((float)(-a1 * (GetSetCursorA - 30 + firstX) - b1)) /
                                       (DbMax[curOTDR] - DbMin[curOTDR]) + 0.5) *
                                        kosY) - firstY;
 
-                    int LSAP1 = (int)(float.Parse("20", CultureInfo.CurrentCulture) + ((float)lastPointDb *
+                    int LSAP1 = (int)(N_ADDFORYMAX + ((float)lastPointDb *
                                       ((float)(-a1 * (GetSetCursorB - 30 + firstX) - b1)) /
                                       (DbMax[curOTDR] - DbMin[curOTDR]) + 0.5) *
                                        kosY) - firstY;
@@ -2269,13 +2265,13 @@ namespace VisaViewer
                 if (GetSetCursorLL >= 30)
                 {
                     g.DrawLine(redDash2, GetSetCursorLL, 20, GetSetCursorLL, GraphP.Height - N_ADDFORY);
-                    g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorLL - 10, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture))), new Size(10, 10)));
+                    g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorLL - 10, N_ADDFORYMAX), new Size(10, 10)));
                     g.DrawString("1", drawFont, px, new RectangleF(new PointF(GetSetCursorLL - 8, 21), new SizeF(10, 10)));
                 }
                 if (GetSetCursorLR >= 30)
                 {
                     g.DrawLine(redDash2, GetSetCursorLR, 20, GetSetCursorLR, GraphP.Height - N_ADDFORY);
-                    g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorLR - 10, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)) + 10), new Size(10, 10)));
+                    g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorLR - 10, N_ADDFORYMAX + 10), new Size(10, 10)));
                     g.DrawString("2", drawFont, px, new RectangleF(new PointF(GetSetCursorLR - 8, 31), new SizeF(10, 10)));
                 }
                 if (GetSetCursorRL >= 30)
@@ -2283,12 +2279,12 @@ namespace VisaViewer
                     g.DrawLine(redDash2, GetSetCursorRL, 20, GetSetCursorRL, GraphP.Height - N_ADDFORY);
                     if (GetSetCursorRL + 10 < GraphP.Width)
                     {
-                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorRL, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture))), new Size(10, 10)));
+                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorRL, N_ADDFORYMAX), new Size(10, 10)));
                         g.DrawString("3", drawFont, px, new RectangleF(new PointF(GetSetCursorRL + 2, 21), new SizeF(10, 10)));
                     }
                     else
                     {
-                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorRL - 10, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture))), new Size(10, 10)));
+                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorRL - 10, N_ADDFORYMAX), new Size(10, 10)));
                         g.DrawString("3", drawFont, px, new RectangleF(new PointF(GetSetCursorRL - 8, 21), new SizeF(10, 10)));
                     }
                 }
@@ -2297,29 +2293,29 @@ namespace VisaViewer
                     g.DrawLine(redDash2, GetSetCursorRR, 20, GetSetCursorRR, GraphP.Height - N_ADDFORY);
                     if (GetSetCursorRR + 10 < GraphP.Width)
                     {
-                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorRR, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)) + 10), new Size(10, 10)));
+                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorRR, N_ADDFORYMAX + 10), new Size(10, 10)));
                         g.DrawString("4", drawFont, px, new RectangleF(new PointF(GetSetCursorRR + 2, 31), new SizeF(10, 10)));
                     }
                     else
                     {
-                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorRR - 10, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)) + 10), new Size(10, 10)));
+                        g.FillRectangle(sb, new Rectangle(new Point(GetSetCursorRR - 10, N_ADDFORYMAX + 10), new Size(10, 10)));
                         g.DrawString("4", drawFont, px, new RectangleF(new PointF(GetSetCursorRR - 8, 31), new SizeF(10, 10)));
                     }
                 }
                 int lastPointDb = GraphP.Height - N_ADDFORYMAX - N_ADDFORY;
-                int LSM1 =  (int)(float.Parse("20", CultureInfo.CurrentCulture) + ((float)lastPointDb *
+                int LSM1 =  (int)(N_ADDFORYMAX + ((float)lastPointDb *
                                   ((float)(-a1 * (GetSetCursorLL - 30 + firstX) - b1)) /
                                   (DbMax[curOTDR] - DbMin[curOTDR]) + 0.5) *
                                    kosY) - firstY;
-                int LSM2 =  (int)(float.Parse("20", CultureInfo.CurrentCulture) + ((float)lastPointDb *
+                int LSM2 =  (int)(N_ADDFORYMAX + ((float)lastPointDb *
                                   ((float)(-a1 * (GetSetCursorLR - 30 + firstX) - b1)) /
                                   (DbMax[curOTDR] - DbMin[curOTDR]) + 0.5) *
                                    kosY) - firstY;
-                int LSM3 =  (int)(float.Parse("20", CultureInfo.CurrentCulture) + ((float)lastPointDb *
+                int LSM3 =  (int)(N_ADDFORYMAX + ((float)lastPointDb *
                                   ((float)(-a2 * (GetSetCursorRL - 30 + firstX) - b2)) /
                                   (DbMax[curOTDR] - DbMin[curOTDR]) + 0.5) *
                                    kosY) - firstY;
-                int LSM4 =   (int)(float.Parse("20", CultureInfo.CurrentCulture) + ((float)lastPointDb *
+                int LSM4 =   (int)(N_ADDFORYMAX + ((float)lastPointDb *
                                   ((float)(-a2 * (GetSetCursorRR - 30 + firstX) - b2)) /
                                   (DbMax[curOTDR] - DbMin[curOTDR]) + 0.5) *
                                    kosY) - firstY;
@@ -2422,8 +2418,7 @@ namespace VisaViewer
 
             byte eventImageIndex;
 
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
             char[] ss;
 
             StringFormat strFormat = null;
@@ -2446,9 +2441,9 @@ namespace VisaViewer
                     {
                        float wx = (float)(10000 * ((float)info[curOTDR].P_EPT[i] / (float)info[curOTDR].P_DS));
                        int wX = Convert.ToInt32((float)wx * (float)info[curOTDR].GetSetDec) + 30 - firstX;
-                       int wY = Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture) +((float)info[curOTDR].P_DbData[Module1.abs(Convert.ToInt32(wx))] *
+                       int wY = Convert.ToInt32(N_ADDFORYMAX +((float)info[curOTDR].P_DbData[Module1.abs(Convert.ToInt32(wx))] *
                                         (Convert.ToSingle(GraphP.Height) - N_ADDFORYMAX - N_ADDFORY) /
-                                        (float.Parse("1000", CultureInfo.CurrentCulture) * (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) * kosY) - firstY;
+                                        (1000f * (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) * kosY) - firstY;
                         
                         ss = new char[2];
                         info[curOTDR].P_EC[i].CopyTo(0, ss, 0, 2);
@@ -2492,7 +2487,7 @@ namespace VisaViewer
                                 float fff = info[k].XYData.Length;
 
                                 Size gsgs = new Size(GraphP.Width - 30, GraphP.Height - N_ADDFORYMAX - N_ADDFORY);
-                                Point ppds = new Point(30, Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture)));
+                                Point ppds = new Point(30, N_ADDFORYMAX);
                         
                                 Rectangle rec = new Rectangle(ppds, gsgs);
 
@@ -2528,9 +2523,9 @@ namespace VisaViewer
                         {
                             float wix = (float)(10000 * ((float)info[curOTDR].P_EPT[i] / (float)info[curOTDR].P_DS));
                             int wiX = Convert.ToInt32((float)wix * (float)info[curOTDR].GetSetDec) + 30 - firstX;
-                            int wiY = Convert.ToInt32(float.Parse("20", CultureInfo.CurrentCulture) + ((float)info[curOTDR].P_DbData[Module1.abs(Convert.ToInt32(wix))] *
+                            int wiY = Convert.ToInt32(N_ADDFORYMAX + ((float)info[curOTDR].P_DbData[Module1.abs(Convert.ToInt32(wix))] *
                                              (Convert.ToSingle(GraphP.Height) - N_ADDFORYMAX - N_ADDFORY) /
-                                             (float.Parse("1000", CultureInfo.CurrentCulture) * (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) * kosY) - firstY;
+                                             (1000f * (DbMax[curOTDR] - DbMin[curOTDR])) + 0.5) * kosY) - firstY;
 
                             g.DrawLine(bp, wiX, wiY + 10, wiX, wiY - 10);
                             g.DrawLine(bp, wiX - 5, wiY + 10, wiX + 5, wiY + 10);
@@ -2545,9 +2540,7 @@ namespace VisaViewer
 
                             temp3 = Convert.ToString((Convert.ToSingle((float)info[curOTDR].P_ACI[i]) / wlength));
 
-                            ResourceManager str2 = null;
-                            str2 = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
-                            String s = temp1 + " " + str2.GetString("rkilometers") + ", " + temp2 + " " + str2.GetString("rdecibel");
+                            String s = temp1 + " " + str.GetString("rkilometers") + ", " + temp2 + " " + str.GetString("rdecibel");
                             g.DrawString(s, drawFont2, sb, wiX - 6, wiY + 15, strFormat2);
 
                             if (i != 0)
@@ -2559,7 +2552,7 @@ namespace VisaViewer
                                 if (wiY < @as) tempY = wiY;
                                 else tempY = @as;
 
-                                g.DrawString(temp3 + " " + str2.GetString("rdbdivkm"), drawFont2, sb, Convert.ToSingle(tempX + Module1.abs(wiX - p) / 2), tempY - 15);
+                                g.DrawString(temp3 + " " + str.GetString("rdbdivkm"), drawFont2, sb, Convert.ToSingle(tempX + Module1.abs(wiX - p) / 2), tempY - 15);
                             }
 
                             p = wiX; @as = wiY;
@@ -2950,8 +2943,7 @@ namespace VisaViewer
   
             String stri;
 
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
 
             if (eX < 30) eX = 30;
                 t = eX - GetSetCursorM;
@@ -3083,8 +3075,7 @@ namespace VisaViewer
         {
             float kTemp;
 
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
 
             if (eX < 30) eX = 30;
             if (eX < GetSetCursorLR)
@@ -3115,8 +3106,7 @@ namespace VisaViewer
         {
             float kTemp;
 
-            ResourceManager str = null; 
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
 
             if (eX < 30) eX = 30;
             if (eX > GetSetCursorRL) {
@@ -3145,8 +3135,7 @@ namespace VisaViewer
         {
             float kTemp;
 
-            ResourceManager str = null; 
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
 
             if (eX > GetSetCursorLL && eX < GetSetCursorM)
             {
@@ -3174,8 +3163,7 @@ namespace VisaViewer
         {
             float kTemp;
 
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
 
             if (eX > GetSetCursorM && eX < GetSetCursorRR)
             {
@@ -3206,8 +3194,7 @@ namespace VisaViewer
         {
             float p;
 
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
 
             p = Math.Abs((float)((-info[curOTDR].GetdBInArray(firstX + GetSetCursorA - 30) + info[curOTDR].GetdBInArray(firstX + GetSetCursorB - 30)) * 0.2));
             Debug.WriteLine("Db1="+System.Convert.ToString(info[curOTDR].GetdBInArray(firstX + GetSetCursorA - 30))+" Db2="+System.Convert.ToString(info[curOTDR].GetdBInArray(firstX + GetSetCursorB - 30)));
@@ -3829,8 +3816,7 @@ namespace VisaViewer
         //\DESRIPTION           Fill ImageList with event pictures
         private void FillImageList()
         {
-            ResourceManager img = null;
-            img = new ResourceManager("VisaViewer.img", Assembly.GetExecutingAssembly());
+            ResourceManager img = new ResourceManager("VisaViewer.img", Assembly.GetExecutingAssembly());
 
             this.imageList1 = new System.Windows.Forms.ImageList();
             this.imageList1.ImageSize = new System.Drawing.Size(16, 16);
@@ -3930,8 +3916,7 @@ namespace VisaViewer
 
             Font drawFont = new Font("Courier", 8);
 
-            ResourceManager str = null;
-            str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
+            ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
             int graphBegin = top + 2, a;
             decimal xp;
             #region report
@@ -4036,8 +4021,7 @@ namespace VisaViewer
         private void CloseOTDR(object sender, System.EventArgs e)
         {
             byte index;
-            TabControl temp = null;
-            temp = (TabControl)sender;
+            TabControl temp = (TabControl)sender;
 
             #region Close
             if (temp.SelectedIndex == 2)
@@ -4115,8 +4099,7 @@ namespace VisaViewer
         }
         public void Analysis()
         {
-            AutoAnalysis aa = null;
-            aa = new AutoAnalysis();
+            AutoAnalysis aa = new AutoAnalysis();
 
             aa.Analysis(info, (byte)curOTDR);
 
@@ -4425,15 +4408,12 @@ namespace VisaViewer
 
         private void bEventType_Click(object sender, EventArgs e)
         {
-            EventTypeSelect ets = null;
-            char[] ss = null;
-            ets = null;
-            ss = new Char[2];
+            char[] ss = new Char[2];
             info[curOTDR].P_EC[addEventIndex].CopyTo(0, ss, 0, 2);
             byte temp;
             if (ss[0] == '0') temp = 0;
             else temp = 1;
-            ets = new EventTypeSelect(temp);
+            EventTypeSelect ets = new EventTypeSelect(temp);
 
             ets.FormClosing += new FormClosingEventHandler(EventTypeSelect_FormClosing);
             ets.ShowDialog();
@@ -4443,9 +4423,7 @@ namespace VisaViewer
         {
             char[] ss;
             byte ET;
-            EventTypeSelect ets = null;
-
-            ets = (EventTypeSelect)sender;
+            EventTypeSelect ets = (EventTypeSelect)sender;
             ET = ets.p_selectedEvent;
             if (ET != 3)
             {
