@@ -368,7 +368,6 @@ namespace VisaViewer
             int i;
             int j;
             ushort l;
-            int columns;
             ushort sMax;
 
             float k = (float)(MapData.Length) / (float)(DbData.Length);
@@ -391,7 +390,6 @@ namespace VisaViewer
                     MapData[i].Y = (int)(H * sMax / (1000 * (max - min)) + 0.5);
                     if (MapData[i].X == MapData[i].Y)
                     {
-                        columns = MapData[i].Y;
                         MapData[i].Y = MapData[i].Y + 1;
                     }
                     l = DbData[j - 1];
@@ -405,7 +403,6 @@ namespace VisaViewer
             int i;
             int j;
             ushort l;
-            int m;
             int columns;
             ushort sMax;
             if (H != 0)
@@ -443,11 +440,10 @@ namespace VisaViewer
                                         break;
                                     }
                                 }
-                                XYData[i].X = Convert.ToInt32(20) + Convert.ToInt32((H * Convert.ToSingle(l) / (1000 * (max - min)) + 0.5) * ky) - fy;
-                                XYData[i].Y = Convert.ToInt32(20) + Convert.ToInt32((H * Convert.ToSingle(sMax) / (1000 * (max - min)) + 0.5) * ky) - fy;
+                                XYData[i].X = 20 + Convert.ToInt32((H * Convert.ToSingle(l) / (1000 * (max - min)) + 0.5) * ky) - fy;
+                                XYData[i].Y = 20 + Convert.ToInt32((H * Convert.ToSingle(sMax) / (1000 * (max - min)) + 0.5) * ky) - fy;
                                 if (XYData[i].X == XYData[i].Y)
                                 {
-                                    m = XYData[i].Y;
                                     XYData[i].Y = XYData[i].Y + 1;
                                 }
                                 l = DbData[j - 1];
@@ -469,7 +465,6 @@ namespace VisaViewer
                             while (columns <= (float)(j * Dec))
                             {
                                 float f1 = DbData[j - 1];
-                                float f2 = DbData[j];
                                 float y = (columns - (j - 1) * Dec) / Dec;
                                 float value;
                                 if (DbData[j] > DbData[j - 1])
@@ -484,17 +479,16 @@ namespace VisaViewer
                                 {
                                     if (columns - 1 - f >= 0)
                                     {
-                                        XYData[columns - 1 - f].Y = Convert.ToInt32(20) + Convert.ToInt32((H * value / (1000 * (max - min)) + 0.5) * ky) - fy;
+                                        XYData[columns - 1 - f].Y = 20 + Convert.ToInt32((H * value / (1000 * (max - min)) + 0.5) * ky) - fy;
                                         XYData[columns - f].X = XYData[columns - 1 - f].Y;
                                         if (XYData[columns - 1 - f].X == XYData[columns - 1 - f].Y)
                                         {
-                                            m = XYData[columns - 1 - f].Y;
                                             XYData[columns - 1 - f].Y = XYData[columns - 1 - f].Y + 1;
                                         }
                                     }
                                     else
                                     {
-                                        XYData[columns - f].X = Convert.ToInt32(20) + Convert.ToInt32((H * value / (1000 * (max - min)) + 0.5) * ky) - fy;
+                                        XYData[columns - f].X = 20 + Convert.ToInt32((H * value / (1000 * (max - min)) + 0.5) * ky) - fy;
                                     }
                                 }
                                 columns = columns + 1;
@@ -511,7 +505,7 @@ namespace VisaViewer
                         }
                         if (j - 1 < DbData.GetLength(0))
                         {
-                            XYData[XYData.GetLength(0) - 1].Y = Convert.ToInt32(20) + Convert.ToInt32((H * Convert.ToSingle(DbData[j - 1]) / (1000 * (max - min)) + 0.5) * ky) - fy;
+                            XYData[XYData.GetLength(0) - 1].Y = 20 + Convert.ToInt32((H * Convert.ToSingle(DbData[j - 1]) / (1000 * (max - min)) + 0.5) * ky) - fy;
                         }
                         else
                         {
@@ -519,7 +513,6 @@ namespace VisaViewer
                         }
                         if (XYData[XYData.GetLength(0) - 1].X == XYData[XYData.GetLength(0) - 1].Y)
                         {
-                            columns = XYData[XYData.GetLength(0) - 1].Y;
                             XYData[XYData.GetLength(0) - 1].Y = XYData[XYData.GetLength(0) - 1].Y + 1;
                         }
                     }
@@ -532,7 +525,6 @@ namespace VisaViewer
             int i;
             int j;
             ushort l;
-            int m;
             int columns;
             ushort sMax;
             if (H != 0)
@@ -575,7 +567,6 @@ namespace VisaViewer
                             XYData[i].Y = (int)(20 + (H * Convert.ToSingle(sMax) / (1000 * (max - min)) + 0.5) * ky) - fy;
                             if (XYData[i].X == XYData[i].Y)
                             {
-                                m = XYData[i].Y;
                                 XYData[i].Y = XYData[i].Y + 1;
                             }
                             l = DbData[j - 1];
@@ -598,7 +589,6 @@ namespace VisaViewer
                         while (columns <= (float)(j * Dec))
                         {
                             float f1 = DbData[j - 1];
-                            float f2 = DbData[j];
                             float y = (columns - (j - 1) * Dec) / Dec;
                             float value;
                             if (DbData[j] > DbData[j - 1])
@@ -617,7 +607,6 @@ namespace VisaViewer
                                     XYData[columns - f].X = XYData[columns - 1 - f].Y;
                                     if (XYData[columns - 1 - f].X == XYData[columns - 1 - f].Y)
                                     {
-                                        m = XYData[columns - 1 - f].Y;
                                         XYData[columns - 1 - f].Y = XYData[columns - 1 - f].Y + 1;
                                     }
                                 }
@@ -649,7 +638,6 @@ namespace VisaViewer
                     }
                     if (XYData[XYData.GetLength(0) - 1].X == XYData[XYData.GetLength(0) - 1].Y)
                     {
-                        columns = XYData[XYData.GetLength(0) - 1].Y;
                         XYData[XYData.GetLength(0) - 1].Y = XYData[XYData.GetLength(0) - 1].Y + 1;
                     }
                 }
