@@ -1021,11 +1021,10 @@ namespace VisaViewer
         private void ScaleGraph()
         {
             int height, dY = 0;
-            float kTemp, kTemp2, kos;
-            int distX, distY = 20, hs = 0;
-            float k, ks;
-            float jk, km, a;
-            float kosYTemp;
+            float kTemp, kTemp2;
+            int distX, hs = 0;
+            float ks;
+            float jk, km;
 
             XYMouse1.X = (XYMouse1.X < 30 ? 30 : XYMouse1.X);
             XYMouse2.X = (XYMouse2.X < 30 ? 30 : XYMouse2.X);
@@ -2080,7 +2079,7 @@ namespace VisaViewer
         private byte GetResolution()
         {
             int k;
-            decimal koef, d;
+            decimal koef;
             k = 1000;
             decimal kt = System.Convert.ToDecimal((float)(1e+09 * (float)info[curOTDR].P_GI));
             koef = System.Convert.ToDecimal((float)((float)info[curOTDR].P_DS * Module1.cpn)) / kt; // in metrs
@@ -2409,7 +2408,7 @@ namespace VisaViewer
 
             Graphics g = buff.Graphics;
 
-            int i, j, k;
+            int i, k;
             Pen bp;
 
             SolidBrush sb = new SolidBrush(Color.FromArgb(128, 100, 180, 100));
@@ -2420,9 +2419,6 @@ namespace VisaViewer
 
             ResourceManager str = new ResourceManager("VisaViewer.str", Assembly.GetExecutingAssembly());
             char[] ss;
-
-            StringFormat strFormat = null;
-            Font drawFont = null;
 
             #endregion
 
@@ -2601,7 +2597,7 @@ namespace VisaViewer
         }
         private void CountFirstXY(int i, int x0, int y0, int w, int h, int eX, int eY)
         {
-            float xDB, dDB;
+            float dDB;
             if (w < MapPanel[i].Width && kosX != 1)
             {
                 x0 = (eX - w / 2 > 0 ? eX - w / 2 : 0);
@@ -2934,8 +2930,6 @@ namespace VisaViewer
         private void ChangeMainCursor(int eX)
         {
             int tempstr = 0, t;
-            String TypeOfEvent = null;
-            int A_temp, B_temp, C1_temp, C2_temp;
             int temp;
             float kTemp;
 
