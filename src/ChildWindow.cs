@@ -2085,15 +2085,15 @@ namespace VisaViewer
             koef = System.Convert.ToDecimal((float)((float)info[curOTDR].P_DS * Module1.cpn)) / kt; // in metrs
 
             if (koef > k)
-                return System.Convert.ToByte(1);
+                return 1;
             else if (koef > 100)
-                return System.Convert.ToByte(2);
+                return 2;
             else if (koef > 10)
-                return System.Convert.ToByte(3);
+                return 3;
             else if (koef > 1)
-                return System.Convert.ToByte(4);
+                return 4;
             else
-                return System.Convert.ToByte(5);
+                return 5;
 
         }
 
@@ -2512,7 +2512,7 @@ namespace VisaViewer
                  bp.Color = Color.Red;
                  sb.Color = Color.Red;
 
-                 Font drawFont2 = new Font("Arial", Convert.ToSingle(7));
+                 Font drawFont2 = new Font("Arial", 7f);
                  StringFormat strFormat2 = new StringFormat();
                  strFormat2.FormatFlags = StringFormatFlags.DirectionVertical;
                         for (i = 0; i < info[curOTDR].P_TNKE; i++)
