@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using System.IO.Compression;
 using System.Drawing.Printing;
 using System.Diagnostics;
-using System.Globalization;
 using System.Resources;
 using System.Reflection;
 using System.Linq;
